@@ -2,9 +2,7 @@ using ComicDown.Model.Exceptions;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using ComicDown.Model.Sites;
 using Utilities;
-using ComicDown.Model.Plugins;
 
 
 namespace ComicDown.Model

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Specialized;
 using Utilities;
-using Utilities.Database;
 
 namespace ComicDown.Model
 {

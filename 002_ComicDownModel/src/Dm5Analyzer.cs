@@ -6,7 +6,6 @@ using HtmlAgilityPack;
 using System.Net;
 using Jint;
 using Jint.Native;
-using Jint.Expressions;
 using Fizzler.Systems.HtmlAgilityPack;
 
 namespace ComicDown.Model

@@ -64,9 +64,4 @@ namespace ComicDown.Model
         }
         #endregion
     }
-
-    #region Something - Delegate
-
-    public delegate void Something(bool isDownload);
-    #endregion
 }
