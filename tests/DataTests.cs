@@ -81,5 +81,16 @@ namespace ComicDown.Tests
             SQLite.Instance.Update(favourite);
             SQLite.Instance.Update(downloaded);
         }
+
+        [Fact]
+        public void ErrorIsSavedLocallyEncoded()
+        {
+            var before = System.IO.Directory.GetFiles(WorkDirectory.Path, "*.log");
+            Log.SaveLocal(new System.InvalidOperationException("no such comic"));
+            string file = System.IO.Directory.GetFiles(WorkDirectory.Path, "*.log").Except(before).Single();
+            string text = Utilities.CryptHelper.Decode(System.IO.File.ReadAllText(file));
+            Assert.StartsWith(Config.UniqueKey + "|||" + Config.Version, text);
+            Assert.Contains("|||no such comic|||", text);
+        }
     }
 }

@@ -65,26 +65,30 @@ namespace ComicDown.Model
         /// <param name="range"></param>
         public void AddRange(IEnumerable<Comic> range)
         {
-            int i = 0;
-            foreach (var comic in range)
+            // Sites and list pages add from several threads at once.
+            lock (this)
             {
-                // A comic is a duplicate only when both its name and its page match. Comics added
-                // earlier in this same loop also count.
-                if (this.Find(o => o.Name.Name.Equals(comic.Name.Name) && UriHelper.EqualPages(o.PageUrl, comic.PageUrl)) == null)
+                int i = 0;
+                foreach (var comic in range)
                 {
-                    this.Add(comic);
-                    i++;
+                    // A comic is a duplicate only when both its name and its page match. Comics added
+                    // earlier in this same loop also count.
+                    if (this.Find(o => o.Name.Name.Equals(comic.Name.Name) && UriHelper.EqualPages(o.PageUrl, comic.PageUrl)) == null)
+                    {
+                        this.Add(comic);
+                        i++;
+                    }
                 }
-            }
-            // Sort and notify only when something was added, so a batch of duplicates fires no
-            // update.
-            if (i> 0)
-            {
-                this.Sort((Comic a, Comic b) =>
+                // Sort and notify only when something was added, so a batch of duplicates fires no
+                // update.
+                if (i> 0)
                 {
-                    return a.Name.CompareTo(b.Name);
-                });
-                Notify();
+                    this.Sort((Comic a, Comic b) =>
+                    {
+                        return a.Name.CompareTo(b.Name);
+                    });
+                    Notify();
+                }
             }
         }
         /// <summary>
