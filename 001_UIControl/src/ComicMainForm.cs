@@ -151,7 +151,7 @@ namespace UIControl {
 
 		public void BindComicViewEvents() {
 			this.comicViewControl.OnFavouriteClicked += delegate(Comic c){
-				if (this.comicListControl.SelectedType == SelectType.ONLY_FAVOURITE) {
+				if (this.comicListControl.SelectedType == SelectType.Marked) {
 					this.comicListControl.Bind();
 				}
 				// The count is raised before the worker starts, so OnClosed cannot see zero while
@@ -197,8 +197,8 @@ namespace UIControl {
 
 		public void StartDownload(IEnumerable<Episode> ieEpisodes) {
 			List<Episode> aySelectedEpisodes = ieEpisodes.ToList();
-			// Episodes are saved in Index order: ascending for POSITIVE, descending otherwise.
-			if(Config.Order == Order.POSITIVE) {
+			// Episodes are saved in Index order: ascending for Asc, descending otherwise.
+			if(Config.Order == Order.Asc) {
 				aySelectedEpisodes.Sort((Episode a, Episode b) => { return a.Index.CompareTo(b.Index); });
 			} else {
 				aySelectedEpisodes.Sort((Episode a, Episode b) => { return b.Index.CompareTo(a.Index); });

@@ -53,12 +53,16 @@ namespace UIControl.Component
             get { return this.DocumentText; }
             set
             {
+                // Without a browser engine (Mono) the document never appears; the text is kept.
                 if (this.Document == null)
                 {
                     this.DocumentText = value;
                 }
-                this.Document.OpenNew(true);
-                this.Document.Write(value);
+                else
+                {
+                    this.Document.OpenNew(true);
+                    this.Document.Write(value);
+                }
                 if (_documentCompleted != null)
                 {
                     this._documentCompleted(this.Document);

@@ -10,7 +10,7 @@ using Thread = ComicDown.Model.Thread;
 
 namespace UIControl.Controls
 {
-    public partial class ComicListControl : UserControl, IObserver<IObservable>
+    public partial class ComicListControl : UserControl, ComicDown.Model.IObserver<IObservable>
     {
         public ComicListControl()
         {

@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using ComicDown.Model;
 using Utilities;
 using Thread = ComicDown.Model.Thread;
+using Image = System.Drawing.Image;
 
 #endregion
 
@@ -286,7 +287,7 @@ namespace UIControl.Controls
             // Raised after the flag is flipped, so handlers see the new favourite state.
             if (OnFavouriteClicked != null)
                 OnFavouriteClicked(_comic);
-            Log.Add(_comic, LogType.Collect);
+            Log.Add(_comic, LogType.Favourite);
         }
 
         //打开目录
@@ -384,7 +385,7 @@ namespace UIControl.Controls
             }
             if (OnInformClicked != null)
                 OnInformClicked(_comic);
-            Log.Add(_comic, LogType.Subscribe);
+            Log.Add(_comic, LogType.Inform);
         }
 
         /// <summary>
