@@ -16,6 +16,7 @@ namespace ComicDown.Tests
     {
         public readonly string Catalogue = System.IO.Path.Combine(WorkDirectory.Path, "catalogue.json");
         public readonly string ReceivedLog = System.IO.Path.Combine(WorkDirectory.Path, "received.txt");
+        public readonly int Port;
         readonly Process _server;
 
         public StandIn()
@@ -28,7 +29,7 @@ namespace ComicDown.Tests
 
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            int port = Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
 
             _server = Process.Start(new ProcessStartInfo("python3",

@@ -1,0 +1,166 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using ComicDown.Model;
+using UIControl;
+using UIControl.Component;
+using Xunit;
+using Thread = System.Threading.Thread;
+
+namespace ComicDown.Tests
+{
+    /// <summary>
+    /// Starts the program as a user does (Program.Main, on its own UI thread) with its proxy
+    /// setting pointed at the stand-in; the stand-in answers the running version, so that no
+    /// prompt covers the window.
+    /// </summary>
+    public class MainWindow : IDisposable
+    {
+        public ComicMainForm Form;
+        readonly Thread _ui;
+        readonly StandIn _standIn;
+        readonly string _catalogue;
+
+        public MainWindow(StandIn standIn)
+        {
+            _standIn = standIn;
+            WorkDirectory.InitData();
+            Config.BasePath = WorkDirectory.Path;
+            Config.ProxySelectIndex = 2;
+            Config.ProxyAddress = "127.0.0.1";
+            Config.ProxyPort = standIn.Port.ToString();
+            _catalogue = File.ReadAllText(standIn.Catalogue);
+            File.WriteAllText(standIn.Catalogue, _catalogue.Replace("\"version\": \"1.7.0.0\"", "\"version\": \"" + Config.Version + "\""));
+
+            MethodInfo main = typeof(ComicMainForm).Assembly.GetType("UIControl.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
+            _ui = new Thread(() => main.Invoke(null, null)) { IsBackground = true };
+            _ui.SetApartmentState(ApartmentState.STA);
+            _ui.Start();
+            StandIn.WaitFor(() => (Form = Application.OpenForms.OfType<ComicMainForm>().FirstOrDefault()) != null
+                && Ui(() => Form.Visible && Find<VListBox>("lbComic").Count == 14));
+        }
+
+        public T Ui<T>(Func<T> work)
+        {
+            return (T)Form.Invoke(work);
+        }
+
+        public void Ui(Action work)
+        {
+            Form.Invoke(work);
+        }
+
+        public T Find<T>(string name) where T : Control
+        {
+            return (T)Form.Controls.Find(name, true).First();
+        }
+
+        public T Find<T>(string parent, string name) where T : Control
+        {
+            return (T)Find<Control>(parent).Controls.Find(name, true).First();
+        }
+
+        public void Dispose()
+        {
+            Ui(() => Form.Close());
+            _ui.Join(TimeSpan.FromMinutes(1));
+            File.WriteAllText(_standIn.Catalogue, _catalogue);
+        }
+    }
+
+    [Collection("stand-in")]
+    public class WindowTests : IClassFixture<MainWindow>
+    {
+        readonly MainWindow _window;
+
+        public WindowTests(MainWindow window)
+        {
+            _window = window;
+        }
+
+        string[] Episodes()
+        {
+            return _window.Ui(() => _window.Find<ListBox>("lstEpisode").Items.Cast<string>().ToArray());
+        }
+
+        [Fact]
+        public void WindowOpensWithTheBundledComics()
+        {
+            Assert.Equal(Config.FormTitle, _window.Ui(() => _window.Form.Text));
+            Assert.Equal("漫画列表(14/14)", _window.Ui(() => _window.Find<GroupBox>("gbComic").Text));
+        }
+
+        [Fact]
+        public void ComicListSearchesAndFilters()
+        {
+            var list = _window.Find<VListBox>("lbComic");
+            var search = _window.Find<SearchTextBox>("comicListControl", "tbSearch");
+            _window.Ui(() => search.Text = "hshy");
+            StandIn.WaitFor(() => _window.Ui(() => list.Count) == 1);
+            Assert.Equal("漫画列表(1/14)", _window.Ui(() => _window.Find<GroupBox>("gbComic").Text));
+            _window.Ui(() => search.Text = "");
+            StandIn.WaitFor(() => _window.Ui(() => list.Count) == 14);
+
+            SystemData.ComicList.First(c => c.Name.Name == "红色机器").IsFavourite = true;
+            SystemData.ComicList.First(c => c.Name.Name == "夜半书店").DownloadTimes = 1;
+            _window.Ui(() => _window.Find<RadioButton>("rbMarked").Checked = true);
+            Assert.Equal(1, _window.Ui(() => list.Count));
+            Assert.Equal("清空", _window.Ui(() => _window.Find<Button>("comicListControl", "btnRefresh").Text));
+            _window.Ui(() => _window.Find<RadioButton>("rbCommon").Checked = true);
+            Assert.Equal(1, _window.Ui(() => list.Count));
+
+            // 清空 takes the comics out of the list, in memory and in SQLite.
+            _window.Ui(() => _window.Find<Button>("comicListControl", "btnRefresh").PerformClick());
+            StandIn.WaitFor(() => _window.Ui(() => list.Count) == 0);
+            Assert.Equal(0, SQLite.Instance.GetComics().Single(c => c.Name.Name == "夜半书店").DownloadTimes);
+
+            _window.Ui(() => _window.Find<RadioButton>("rbAll").Checked = true);
+            Assert.Equal(14, _window.Ui(() => list.Count));
+            SystemData.ComicList.First(c => c.Name.Name == "红色机器").IsFavourite = false;
+        }
+
+        [Fact]
+        public void EpisodeListOrdersAndSearches()
+        {
+            var list = _window.Find<VListBox>("lbComic");
+            int index = SystemData.ComicList.FindIndex(c => c.Name.Name == "星海旅人");
+            _window.Ui(() => list.SelectedIndex = index);
+            StandIn.WaitFor(() => Episodes().Length == 3);
+            Assert.Equal(new[] { "第1话", "第2话", "第3话" }, Episodes());
+
+            _window.Ui(() => _window.Find<RadioButton>("rbDesc").Checked = true);
+            Assert.Equal(new[] { "第3话", "第2话", "第1话" }, Episodes());
+
+            var search = _window.Find<SearchTextBox>("episodeListContorl", "tbSearch");
+            _window.Ui(() => search.Text = "2");
+            Assert.Equal(new[] { "第2话" }, Episodes());
+            _window.Ui(() => search.Text = "第3");
+            Assert.Equal(new[] { "第3话" }, Episodes());
+            _window.Ui(() => search.Text = "");
+            _window.Ui(() => _window.Find<RadioButton>("rbAsc").Checked = true);
+        }
+
+        [Fact]
+        public void DownloadFromTheWindow()
+        {
+            var list = _window.Find<VListBox>("lbComic");
+            int index = SystemData.ComicList.FindIndex(c => c.Name.Name == "金色时光");
+            Comic comic = SystemData.ComicList[index];
+            _window.Ui(() => list.SelectedIndex = index);
+            StandIn.WaitFor(() => Episodes().Length == 2);
+            _window.Ui(() => _window.Find<Button>("btnSelectAll").PerformClick());
+            _window.Ui(() => _window.Find<SplitButton>("sbStart").PerformClick());
+
+            StandIn.WaitFor(() => Application.OpenForms.OfType<DownloadDonePopForm>().Any());
+            Assert.Equal("金色时光下载完成", _window.Ui(() => ((StatusStrip)_window.Find<Control>("statusStrip1")).Items[0].Text));
+            foreach (Episode episode in comic.Episodes)
+                Assert.Equal(3, Directory.GetFiles(episode.GetPath()).Length);
+            Assert.Equal(1, SQLite.Instance.GetComics().Single(c => c.Name.Name == "金色时光").DownloadTimes);
+            comic.DownloadTimes = 0;
+            SQLite.Instance.Update(comic);
+        }
+    }
+}
