@@ -75,10 +75,12 @@ namespace ComicDown.Tests
     public class WindowTests : IClassFixture<MainWindow>
     {
         readonly MainWindow _window;
+        readonly StandIn _standIn;
 
-        public WindowTests(MainWindow window)
+        public WindowTests(MainWindow window, StandIn standIn)
         {
             _window = window;
+            _standIn = standIn;
         }
 
         string[] Episodes()
@@ -161,6 +163,37 @@ namespace ComicDown.Tests
             Assert.Equal(1, SQLite.Instance.GetComics().Single(c => c.Name.Name == "金色时光").DownloadTimes);
             comic.DownloadTimes = 0;
             SQLite.Instance.Update(comic);
+        }
+
+        [Fact]
+        public void PauseStopsARunningDownload()
+        {
+            var list = _window.Find<VListBox>("lbComic");
+            var start = _window.Find<SplitButton>("sbStart");
+            int index = SystemData.ComicList.FindIndex(c => c.Name.Name == "明月故事");
+            Comic comic = SystemData.ComicList[index];
+            _window.Ui(() => list.SelectedIndex = index);
+            StandIn.WaitFor(() => Episodes().Length == 2);
+            string catalogue = File.ReadAllText(_standIn.Catalogue);
+            File.WriteAllText(_standIn.Catalogue, catalogue.Replace("\"image_delay\": 0", "\"image_delay\": 2"));
+            try
+            {
+                int popUps = Application.OpenForms.OfType<DownloadDonePopForm>().Count();
+                _window.Ui(() => start.PerformClick());
+                Assert.Equal("暂停下载", _window.Ui(() => start.Text));
+                StandIn.WaitFor(() => SystemStatus.DownloadingImageCount > 0);
+                _window.Ui(() => start.PerformClick());
+
+                Assert.Equal("开始下载", _window.Ui(() => start.Text));
+                Assert.True(comic.IsStopped);
+                Assert.DoesNotContain(comic, SystemData.DownloadingComic);
+                Thread.Sleep(3000);
+                Assert.Equal(popUps, Application.OpenForms.OfType<DownloadDonePopForm>().Count());
+            }
+            finally
+            {
+                File.WriteAllText(_standIn.Catalogue, catalogue);
+            }
         }
     }
 }

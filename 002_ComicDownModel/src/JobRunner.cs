@@ -33,6 +33,11 @@ namespace ComicDown.Model
         /// </summary>
         protected readonly int _threadLimit;
 
+        /// <summary>
+        /// 停止次数：Stop之前启动的线程不再取新任务（被中止的线程可能在阻塞调用返回后才真正结束）
+        /// </summary>
+        protected int _stopCount;
+
         #region 公开属性
 
         /// <summary>
@@ -129,13 +134,14 @@ namespace ComicDown.Model
         {
             ThreadEvent thread_event = null;
             object thread_key = null;
+            int stopCount = _stopCount;
             for (int i = RunningCount; i < ThreadLimit; ++i)
             {
                 thread_key = i;
                 if (thread_event == null)
                     thread_event = new ThreadEvent(() =>
                     {
-                        while (WaitingCount > 0)
+                        while (WaitingCount > 0 && stopCount == _stopCount)
                         {
                             lock (_abortedList)
                             {
@@ -185,6 +191,11 @@ namespace ComicDown.Model
                 foreach (Job job in new_queue)
                     Add(job);
             }
+            // A job added while the threads were ending found them all still counted as running.
+            else if (WaitingCount > 0 && RunningCount < ThreadLimit)
+            {
+                Run();
+            }
         }
 
         /// <summary>
@@ -196,6 +207,7 @@ namespace ComicDown.Model
                 _waitingList.Clear();
             lock (_runningList)
             {
+                _stopCount++;
                 foreach (Thread thread in _runningList)
                     thread.Stop();
                 _runningList.Clear();

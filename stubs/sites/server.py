@@ -17,6 +17,7 @@ import json
 import os
 import struct
 import sys
+import time
 import zlib
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import parse_qs, urlsplit
@@ -328,6 +329,7 @@ SITES = {
 
 def answer(host, path, query, form):
     if path.endswith(".png"):
+        time.sleep(catalogue().get("image_delay", 0))  # seconds, to watch a download run
         return png(host + path), "image/png"
     if host == ARGS.service_host:
         return service(path, query, form), "text/html; charset=utf-8"

@@ -452,7 +452,7 @@ namespace UIControl.Controls
             else
             {
                 gbComicInfo.Text = _comic.Name;
-                pbCover.ImageLocation = _comic.CoverImagePath;
+                SetCover(_comic.CoverImagePath);
                 LabelAuthor.Content = _comic.Author;
                 LabelStatus.Content = _comic.FinishStatus;
                 LabelLatest.Content = _comic.Newest;
@@ -472,6 +472,23 @@ namespace UIControl.Controls
             else
             {
                 this.FinishDownload();
+            }
+        }
+
+        /// <summary>
+        /// Mono's PictureBox loads ImageLocation with one WebClient and refuses a new address
+        /// while the last one is still loading; the cover then stays as it is.
+        /// </summary>
+        private void SetCover(string path)
+        {
+            if (pbCover.ImageLocation == path)
+                return;
+            try
+            {
+                pbCover.ImageLocation = path;
+            }
+            catch (NotSupportedException)
+            {
             }
         }
 
