@@ -44,6 +44,7 @@ namespace ComicDown.Tests
             // Text that is no number gives the default.
             ConfigHelper.SetConfig(ConfigHelper.Page_ThreadLimit, "abc");
             Assert.Equal(5, Config.Page_ThreadLimit);
+            ConfigHelper.SetConfig(ConfigHelper.Page_ThreadLimit, "");
             Config.FolderWithSiteName = false;
             ConfigHelper.Save();
         }

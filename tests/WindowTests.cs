@@ -195,5 +195,80 @@ namespace ComicDown.Tests
                 File.WriteAllText(_standIn.Catalogue, catalogue);
             }
         }
+
+        Comic Select(string name)
+        {
+            var list = _window.Find<VListBox>("lbComic");
+            int index = SystemData.ComicList.FindIndex(c => c.Name.Name == name);
+            _window.Ui(() => list.SelectedIndex = index);
+            StandIn.WaitFor(() => Episodes().Length > 0);
+            return SystemData.ComicList[index];
+        }
+
+        [Fact]
+        public void StarMarksTheComicAsFavourite()
+        {
+            Comic comic = Select("海上花园");
+            var star = _window.Find<PictureBox>("pbStar");
+            MethodInfo click = typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance);
+            _window.Ui(() => click.Invoke(star, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) }));
+            Assert.True(comic.IsFavourite);
+            StandIn.WaitFor(() => SQLite.Instance.GetComics().Single(c => c.Name.Name == "海上花园").IsFavourite);
+
+            _window.Ui(() => click.Invoke(star, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) }));
+            StandIn.WaitFor(() => !SQLite.Instance.GetComics().Single(c => c.Name.Name == "海上花园").IsFavourite);
+        }
+
+        [Fact]
+        public void StartMenuSetsTheOptions()
+        {
+            Select("白夜行者");
+            var start = _window.Find<SplitButton>("sbStart");
+            var item = _window.Ui(() => start.ContextMenuStrip.Items.Cast<ToolStripMenuItem>().First(i => i.Text == "每话独立目录"));
+            Assert.True(_window.Ui(() => item.Checked));
+            _window.Ui(() => item.PerformClick());
+            Assert.False(Config.CreateFolderPerEpisode);
+            _window.Ui(() => item.PerformClick());
+            Assert.True(Config.CreateFolderPerEpisode);
+        }
+
+        /// <summary>
+        /// Xvfb has no window manager to minimise the window, so the tray icon's click, which
+        /// hides a shown window and shows a hidden one, stands for both ways.
+        /// </summary>
+        [Fact]
+        public void TrayIconHidesAndRestoresTheWindow()
+        {
+            MethodInfo trayClick = typeof(ComicMainForm).GetMethod("notifyIcon1_Click", BindingFlags.NonPublic | BindingFlags.Instance);
+            _window.Ui(() => trayClick.Invoke(_window.Form, new object[] { null, EventArgs.Empty }));
+            Assert.False(_window.Ui(() => _window.Form.Visible));
+            Assert.False(_window.Ui(() => _window.Form.ShowInTaskbar));
+            _window.Ui(() => trayClick.Invoke(_window.Form, new object[] { null, EventArgs.Empty }));
+            Assert.True(_window.Ui(() => _window.Form.Visible));
+            Assert.Equal(14, _window.Ui(() => _window.Find<VListBox>("lbComic").Count));
+        }
+
+        [Fact]
+        public void SettingsDialogSavesTheSettings()
+        {
+            Select("白夜行者");
+            _window.Form.BeginInvoke(new Action(() => _window.Find<Button>("btnSettings").PerformClick()));
+            UIControl.Settings settings = null;
+            StandIn.WaitFor(() => (settings = Application.OpenForms.OfType<UIControl.Settings>().FirstOrDefault()) != null
+                && _window.Ui(() => settings.Visible));
+            settings.Invoke(new Action(() =>
+            {
+                settings.Controls.OfType<NumericUpDown>().ElementAt(2).Value = 4;   // 重试次数
+                settings.Controls.OfType<CheckBox>().First().Checked = true;         // 目录名包含网站名
+                settings.Controls.OfType<Button>().First(b => b.Text == "确定").PerformClick();
+            }));
+            StandIn.WaitFor(() => !_window.Ui(() => settings.Visible));
+
+            Assert.Equal(4, Config.Retry_Times);
+            Assert.Equal("True", SQLite.Instance.GetConfigs()[ConfigHelper.FolderWithSiteName]);
+            Config.FolderWithSiteName = false;
+            ConfigHelper.Save();
+        }
     }
 }
+
