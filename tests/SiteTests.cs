@@ -122,5 +122,26 @@ namespace ComicDown.Tests
             Assert.Equal(3, comic.NewestEpisode.Index);
             Assert.Equal("第3话", comic.Newest.Substring(comic.Newest.IndexOf('第')));
         }
+
+        [Fact]
+        public void AComicThatCannotBeReadStaysUnfilled()
+        {
+            var comic = new Comic("不存在", new Uri("http://www.dm5.com/manhua-999/"), SystemData.SiteList[6]);
+            var loaded = new ManualResetEvent(false);
+            comic.GetData(c => loaded.Set());
+            Assert.True(loaded.WaitOne(TimeSpan.FromMinutes(1)));
+            // ComicViewControl.Bind shows "读取数据失败" for such a comic.
+            Assert.False(comic.IsFilled);
+            Assert.Empty(comic.Episodes);
+        }
+
+        [Fact]
+        public void PagesFindTheirSiteByDomain()
+        {
+            Assert.Equal("漫漫看", SystemData.GetSite(new Uri("http://manhua.manmankan.com/html/105/1.html")).Name);
+            Assert.Equal("Kukudm", SystemData.GetSite(new Uri("http://comic2.kukudm.com/comiclist/1/")).Name);
+            Assert.Null(SystemData.GetSite(new Uri("http://www.example.com/")));
+        }
     }
 }
+
