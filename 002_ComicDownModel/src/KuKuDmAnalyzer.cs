@@ -262,35 +262,39 @@ namespace ComicDown.Model
 
         public static String GetServer(Page page, String serverKey)
         {
-            if (ArrayHelper.Contains(_servers.AllKeys, serverKey))
+            // Image pages of one episode are read on several threads at once.
+            lock (_servers)
             {
-                return _servers[serverKey];
-            }
-
-            // On a miss, every /js2/ script is downloaded and each {key='value';} pair is stored,
-            // overwriting any older value for the same key.
-            IEnumerable<HtmlNode> nodeList = HtmlNodeSelection.QuerySelectorAll(page.HtmlDocument.DocumentNode, "script[src^='/js2/']");
-            foreach (HtmlNode node in nodeList)
-            {
-                String url = UriHelper.Combine(page.Url.AbsoluteUri, node.Attributes["src"].Value);
-                WebClient wc = new WebClient() { Encoding = page.Encoding };
-                String jscode = wc.DownloadString(url);
-
-                Regex patternServer = new Regex("{(.+)='(.+)';}");
-                MatchCollection matches = patternServer.Matches(jscode);
-                foreach (Match match in matches)
+                if (ArrayHelper.Contains(_servers.AllKeys, serverKey))
                 {
-                    _servers[match.Groups[1].Value] = match.Groups[2].Value;
+                    return _servers[serverKey];
                 }
-            }
 
-            if (ArrayHelper.Contains(_servers.AllKeys, serverKey))
-            {
-                return _servers[serverKey];
-            }
+                // On a miss, every /js2/ script is downloaded and each {key='value';} pair is stored,
+                // overwriting any older value for the same key.
+                IEnumerable<HtmlNode> nodeList = HtmlNodeSelection.QuerySelectorAll(page.HtmlDocument.DocumentNode, "script[src^='/js2/']");
+                foreach (HtmlNode node in nodeList)
+                {
+                    String url = UriHelper.Combine(page.Url.AbsoluteUri, node.Attributes["src"].Value);
+                    WebClient wc = new WebClient() { Encoding = page.Encoding };
+                    String jscode = wc.DownloadString(url);
 
-            // A key that is still not found falls back to this fixed server.
-            return "http://ascrsbdtdb.kukudm.net:82/";
+                    Regex patternServer = new Regex("{(.+)='(.+)';}");
+                    MatchCollection matches = patternServer.Matches(jscode);
+                    foreach (Match match in matches)
+                    {
+                        _servers[match.Groups[1].Value] = match.Groups[2].Value;
+                    }
+                }
+
+                if (ArrayHelper.Contains(_servers.AllKeys, serverKey))
+                {
+                    return _servers[serverKey];
+                }
+
+                // A key that is still not found falls back to this fixed server.
+                return "http://ascrsbdtdb.kukudm.net:82/";
+            }
         }
     }
 }

@@ -66,7 +66,9 @@ namespace ComicDown.Model
 
         private static void Add(LogItem item)
         {
-            _logs.Enqueue(item);
+            // Entries come from the UI and from the download threads at once.
+            lock (_logs)
+                _logs.Enqueue(item);
             SyncSave();
         }
 
