@@ -33,11 +33,6 @@ namespace ComicDown.Model
         /// </summary>
         protected readonly int _threadLimit;
 
-        /// <summary>
-        /// 停止次数：Stop之前启动的线程不再取新任务（被中止的线程可能在阻塞调用返回后才真正结束）
-        /// </summary>
-        protected int _stopCount;
-
         #region 公开属性
 
         /// <summary>
@@ -134,14 +129,13 @@ namespace ComicDown.Model
         {
             ThreadEvent thread_event = null;
             object thread_key = null;
-            int stopCount = _stopCount;
             for (int i = RunningCount; i < ThreadLimit; ++i)
             {
                 thread_key = i;
                 if (thread_event == null)
                     thread_event = new ThreadEvent(() =>
                     {
-                        while (WaitingCount > 0 && stopCount == _stopCount)
+                        while (WaitingCount > 0)
                         {
                             lock (_abortedList)
                             {
@@ -207,7 +201,6 @@ namespace ComicDown.Model
                 _waitingList.Clear();
             lock (_runningList)
             {
-                _stopCount++;
                 foreach (Thread thread in _runningList)
                     thread.Stop();
                 _runningList.Clear();
