@@ -101,16 +101,30 @@ namespace ComicDown.Model
         /// </summary>
         protected virtual byte[] GetData()
         {
+            byte[] data = null;
+            WithRetries(() =>
+            {
+                using (var client = new WebClient())
+                {
+                    if (ReferUrl != null)
+                        client.Headers[HttpRequestHeader.Referer] = ReferUrl.AbsoluteUri;
+                    data = client.DownloadData(Url);
+                }
+            });
+            return data;
+        }
+
+        /// <summary>
+        /// Runs a web read again after a WebException, up to Config.Retry_Times more times.
+        /// </summary>
+        internal static void WithRetries(Action read)
+        {
             for (int tried = 0; ; tried++)
             {
                 try
                 {
-                    using (var client = new WebClient())
-                    {
-                        if (ReferUrl != null)
-                            client.Headers[HttpRequestHeader.Referer] = ReferUrl.AbsoluteUri;
-                        return client.DownloadData(Url);
-                    }
+                    read();
+                    return;
                 }
                 catch (WebException)
                 {
