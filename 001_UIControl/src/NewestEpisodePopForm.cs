@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 using ComicDown.Model;
 
@@ -15,8 +14,7 @@ namespace UIControl
             string text = string.Format("《{0}》更新了：\r\n{1}", episode.Comic.Name, episode.Name);
             if (isDownload)
                 text += "\r\n\r\n正在下载该剧集...";
-            Controls.Add(new Label { Text = "漫画更新", Location = new Point(12, 12), AutoSize = true, BackColor = Color.Transparent, Font = new Font(Font, FontStyle.Bold) });
-            Controls.Add(new Label { Text = text, Location = new Point(12, 40), Size = new Size(221, 95), BackColor = Color.Transparent });
+            SetMessage("漫画更新", text);
             if (isDownload)
                 episode.Save();
         }

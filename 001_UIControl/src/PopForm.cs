@@ -28,6 +28,15 @@ namespace UIControl
         }
 
         /// <summary>
+        /// 提示的标题和正文
+        /// </summary>
+        protected void SetMessage(string title, string text)
+        {
+            Controls.Add(new Label { Text = title, Location = new Point(12, 12), AutoSize = true, BackColor = Color.Transparent, Font = new Font(Font, FontStyle.Bold) });
+            Controls.Add(new Label { Text = text, Location = new Point(12, 40), Size = new Size(221, 95), BackColor = Color.Transparent });
+        }
+
+        /// <summary>
         /// 窗体被加载时，让窗体淡入
         /// </summary>
         /// <param name="e"></param>

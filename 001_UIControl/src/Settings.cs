@@ -135,6 +135,11 @@ namespace UIControl
                 NetworkConfig.SetProxyAsSystemProxy();
         }
 
+        private void ApplyEnteredProxy()
+        {
+            ApplyProxy(cbProxy.SelectedIndex, tbProxyAddress.Text, tbProxyPort.Text, tbProxyUser.Text, tbProxyPassword.Text);
+        }
+
         public static void ApplyProxy()
         {
             ApplyProxy(Config.ProxySelectIndex, Config.ProxyAddress, Config.ProxyPort, Config.ProxyUsername, Config.ProxyPassword);
@@ -144,7 +149,7 @@ namespace UIControl
         {
             try
             {
-                ApplyProxy(cbProxy.SelectedIndex, tbProxyAddress.Text, tbProxyPort.Text, tbProxyUser.Text, tbProxyPassword.Text);
+                ApplyEnteredProxy();
                 NetworkConfig.TestConnection((o, args) =>
                 {
                     ApplyProxy();
@@ -165,7 +170,7 @@ namespace UIControl
         {
             try
             {
-                ApplyProxy(cbProxy.SelectedIndex, tbProxyAddress.Text, tbProxyPort.Text, tbProxyUser.Text, tbProxyPassword.Text);
+                ApplyEnteredProxy();
             }
             catch (Exception ex)
             {
