@@ -95,6 +95,30 @@ namespace ComicDown.Tests
             Assert.Equal("漫画列表(14/14)", _window.Ui(() => _window.Find<GroupBox>("gbComic").Text));
         }
 
+        /// <summary>
+        /// Mono's font is larger than the designed 6x12 one, so the window scales; every control
+        /// of the three panels must still lie whole inside its parent, and every caption must
+        /// fit: Mono draws none in a label lower than the text, or in a button whose inside (4 px
+        /// off each edge) is.
+        /// </summary>
+        [Fact]
+        public void PanelsShowTheirControlsWhole()
+        {
+            foreach (string panel in new[] { "comicListControl", "episodeListContorl", "comicViewControl" })
+                _window.Ui(() => AssertWhole(_window.Find<Control>(panel)));
+        }
+
+        static void AssertWhole(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                Assert.True(parent.ClientRectangle.Contains(child.Bounds), child.Name + child.Bounds + " outside " + parent.Name + parent.ClientSize);
+                if (child is Button || child is Label)
+                    Assert.True(TextRenderer.MeasureText(child.Text, child.Font).Height <= child.Height - (child is Button ? 8 : 0), child.Text + " does not fit " + child.Size);
+                AssertWhole(child);
+            }
+        }
+
         [Fact]
         public void ComicListSearchesAndFilters()
         {
@@ -256,6 +280,7 @@ namespace ComicDown.Tests
             UIControl.Settings settings = null;
             StandIn.WaitFor(() => (settings = Application.OpenForms.OfType<UIControl.Settings>().FirstOrDefault()) != null
                 && _window.Ui(() => settings.Visible));
+            settings.Invoke(new Action(() => AssertWhole(settings)));
             settings.Invoke(new Action(() =>
             {
                 settings.Controls.OfType<NumericUpDown>().ElementAt(2).Value = 4;   // 重试次数

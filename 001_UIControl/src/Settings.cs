@@ -34,7 +34,7 @@ namespace UIControl
             StartPosition = FormStartPosition.CenterParent;
             ClientSize = new Size(380, 430);
 
-            var btnBrowse = new Button { Text = "浏览", Size = new Size(60, 22) };
+            var btnBrowse = new Button { Text = "浏览", Size = new Size(60, 26) };
             btnBrowse.Click += btnBrowse_Click;
             tbBasePath.Width = 200;
             AddRow("保存目录：", tbBasePath, btnBrowse);

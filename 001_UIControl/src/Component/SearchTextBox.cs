@@ -22,6 +22,7 @@ namespace UIControl.Component
             _box.BorderStyle = BorderStyle.None;
             _hint.ForeColor = SystemColors.GrayText;
             _hint.Cursor = Cursors.IBeam;
+            _hint.TextAlign = ContentAlignment.MiddleLeft;
             _search.SizeMode = _clear.SizeMode = PictureBoxSizeMode.Zoom;
             _clear.Cursor = Cursors.Hand;
             _clear.Visible = false;
@@ -99,7 +100,17 @@ namespace UIControl.Component
             int left = _search.Right + 3;
             int width = Math.Max(1, _clear.Left - 3 - left);
             _box.Bounds = new Rectangle(left, (Height - _box.PreferredHeight) / 2 + 1, width, _box.PreferredHeight);
-            _hint.Bounds = _box.Bounds;
+            // The hint takes the full inner height: Mono draws no text in a label lower than the
+            // text's own height, which is more than the box's.
+            _hint.Bounds = new Rectangle(left, top, width, icon);
+        }
+
+        /// <summary>
+        /// OnResize places the children, so scaling moves none of them.
+        /// </summary>
+        protected override bool ScaleChildren
+        {
+            get { return false; }
         }
 
         protected override void OnGotFocus(EventArgs e)

@@ -17,6 +17,20 @@ namespace UIControl.Controls
             InitializeComponent();
             InitSearchTimer();
             lbComic.DrawItem += lbComic_DrawItem;
+            // Where SimSun is missing (Mono on Linux), the font put in its place is taller than the
+            // buttons leave room for, and their captions are not drawn; the group then takes the
+            // control's font.
+            if (gbComic.Font.Name != "SimSun")
+                gbComic.ResetFont();
+        }
+
+        /// <summary>
+        /// Mono scales this control's children when it is made, before the form gives it its
+        /// designed size, and then scales only its location with the form; its size follows here.
+        /// </summary>
+        protected override void ScaleControl(SizeF factor, BoundsSpecified specified)
+        {
+            base.ScaleControl(factor, specified | BoundsSpecified.Size);
         }
 
         //搜索框延迟加载，减少操作列表时对CPU的占用

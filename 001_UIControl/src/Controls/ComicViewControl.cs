@@ -54,6 +54,15 @@ namespace UIControl.Controls
             InitTexts();
             InitBrowser();
         }
+
+        /// <summary>
+        /// Its size scales with the form under Mono too, as ComicListControl's does.
+        /// </summary>
+        protected override void ScaleControl(SizeF factor, BoundsSpecified specified)
+        {
+            base.ScaleControl(factor, specified | BoundsSpecified.Size);
+        }
+
         private void InitBrowser()
         {
             webBrowser.Text = Config.WebBrowserDefaultValue;

@@ -19,6 +19,14 @@ namespace UIControl.Controls
             InitializeComponent();
         }
 
+        /// <summary>
+        /// Its size scales with the form under Mono too, as ComicListControl's does.
+        /// </summary>
+        protected override void ScaleControl(SizeF factor, BoundsSpecified specified)
+        {
+            base.ScaleControl(factor, specified | BoundsSpecified.Size);
+        }
+
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
