@@ -124,19 +124,26 @@ namespace ComicDown.Tests
         {
             var list = _window.Find<VListBox>("lbComic");
             var search = _window.Find<SearchTextBox>("comicListControl", "tbSearch");
+            Select("海上花园");
             _window.Ui(() => search.Text = "hshy");
             StandIn.WaitFor(() => _window.Ui(() => list.Count) == 1);
             Assert.Equal("漫画列表(1/14)", _window.Ui(() => _window.Find<GroupBox>("gbComic").Text));
             _window.Ui(() => search.Text = "");
             StandIn.WaitFor(() => _window.Ui(() => list.Count) == 14);
+            // The selection stays on its comic while the search changes the rows.
+            Assert.Equal("海上花园", _window.Ui(() => _window.Find<UIControl.Controls.ComicListControl>("comicListControl").SelectedComic.Name.Name));
 
             SystemData.ComicList.First(c => c.Name.Name == "红色机器").IsFavourite = true;
             SystemData.ComicList.First(c => c.Name.Name == "夜半书店").DownloadTimes = 1;
+            Select("夜半书店");
             _window.Ui(() => _window.Find<RadioButton>("rbMarked").Checked = true);
             Assert.Equal(1, _window.Ui(() => list.Count));
             Assert.Equal("清空", _window.Ui(() => _window.Find<Button>("comicListControl", "btnRefresh").Text));
+            // A filter switch remembers the comic selected before it.
+            Assert.Equal("夜半书店", Config.LastSelectedComic.Name.Name);
             _window.Ui(() => _window.Find<RadioButton>("rbCommon").Checked = true);
             Assert.Equal(1, _window.Ui(() => list.Count));
+            Assert.Equal("红色机器", Config.LastSelectedComic.Name.Name);
 
             // 清空 takes the comics out of the list, in memory and in SQLite.
             _window.Ui(() => _window.Find<Button>("comicListControl", "btnRefresh").PerformClick());
@@ -173,6 +180,17 @@ namespace ComicDown.Tests
         public void DownloadFromTheWindow()
         {
             var list = _window.Find<VListBox>("lbComic");
+            // Start with no comic selected, in the list or in a new view, starts nothing.
+            var search = _window.Find<SearchTextBox>("comicListControl", "tbSearch");
+            _window.Ui(() => search.Text = "zzz");
+            StandIn.WaitFor(() => _window.Ui(() => list.Count) == 0);
+            _window.Ui(() => _window.Find<ListBox>("lstEpisode").ClearSelected());
+            _window.Ui(() => _window.Find<SplitButton>("sbStart").PerformClick());
+            _window.Ui(() => ((SplitButton)new UIControl.Controls.ComicViewControl().Controls.Find("sbStart", true).First()).PerformClick());
+            Assert.Empty(SystemData.DownloadingComic);
+            _window.Ui(() => search.Text = "");
+            StandIn.WaitFor(() => _window.Ui(() => list.Count) == 14);
+
             int index = SystemData.ComicList.FindIndex(c => c.Name.Name == "金色时光");
             Comic comic = SystemData.ComicList[index];
             _window.Ui(() => list.SelectedIndex = index);

@@ -13,6 +13,7 @@ namespace UIControl {
 		public delegate void ThreadDelegate();
 
 		public SQLite SQLite = ConfigHelper.SQL;
+		private readonly object countLock = new object();
 
 		public ComicMainForm() {
 			InitializeComponent();
@@ -64,7 +65,6 @@ namespace UIControl {
 					this.Invoke(new ThreadDelegate(() => {
 						pf.Close();
 						this.Show();
-						BindComicListControlData();
 					}));
 				});
 				// ShowDialog blocks OnLoad until the worker calls pf.Close. The worker's Invoke
@@ -155,11 +155,14 @@ namespace UIControl {
 					this.comicListControl.Bind();
 				}
 				// The count is raised before the worker starts, so OnClosed cannot see zero while
-				// a write is still pending.
-				SystemStatus.UpdatingSqlCount++;
+				// a write is still pending; it falls again even when the write fails.
+				Interlocked.Increment(ref SystemStatus.UpdatingSqlCount);
 				ComicDown.Model.Thread.Run(delegate() {
-					this.SQLite.Update(c);
-					SystemStatus.UpdatingSqlCount--;
+					try {
+						this.SQLite.Update(c);
+					} finally {
+						Interlocked.Decrement(ref SystemStatus.UpdatingSqlCount);
+					}
 				});
 			};
 			this.comicViewControl.OnStartClicked += delegate() {
@@ -207,6 +210,7 @@ namespace UIControl {
 			int count = aySelectedEpisodes.Count();
 			// For example, selecting 3 episodes adds 3 to both counts. Each EpisodeAnalyseEnd then
 			// takes 1 from the analysing count and adds that episode's image count.
+			lock (countLock) {
 			SystemStatus.AnalyseingEpisodeCount += count;
 			SystemStatus.AllAnalyseEpisodeCount += count;
 			if (comic != null) {
@@ -215,9 +219,10 @@ namespace UIControl {
 				comic.DownloadTimes++;
 				SystemData.DownloadingComic.Add(comic);
 				SystemStatus.AllDownloadComicCount++;
+				comic.IsStopped = false;
+				comic.IsDownloading = true;
 			}
-			comic.IsStopped = false;
-			comic.IsDownloading = true;
+			}
 			this.comicViewControl.BeginDownload();
 			this.UpdateNumberStatus();
 			this.Invoke(new ThreadDelegate(() => {
@@ -230,21 +235,22 @@ namespace UIControl {
 		}
 
 		public void StopDownload(Comic comic) {
+			lock (countLock) {
 			SystemStatus.AllDownloadComicCount--;
 			SystemStatus.AllAnalyseEpisodeCount -= comic.AlldownloadEpisodeCount;
 			SystemStatus.AnalyseingEpisodeCount -= comic.AnalysingEpisodeCount;
 			SystemStatus.AllDownloadImageCount -= comic.AllDownloadImageCount;
 			SystemStatus.DownloadingImageCount -= comic.DownloadingImageCount;
 			SystemData.DownloadingComic.Remove(comic);
-			// IsStopped is set before the threads are stopped, so callbacks still in flight skip
-			// their counter updates. The comic's counts have already been taken out of the global
-			// totals above.
+			// IsStopped is set under the same lock as the callbacks' counter updates, so a
+			// callback either counts before the totals above are taken out or skips its update.
 			comic.IsStopped = true;
 			comic.FinishedImageCount = 0;
 			comic.DownloadingImageCount = 0;
 			comic.AllDownloadImageCount = 0;
 			comic.AnalysingEpisodeCount = 0;
 			comic.AlldownloadEpisodeCount = 0;
+			}
 			ThreadPoolFactory.Stop(comic);
 			this.Invoke(new ThreadDelegate(() => {
 				this.comicViewControl.Bind();
@@ -260,7 +266,9 @@ namespace UIControl {
 
 		private void EpisodeAnalyseEnd(Episode e) {
 			// Counters change only for comics that are not stopped. Otherwise totals already
-			// reduced by StopDownload would be reduced a second time.
+			// reduced by StopDownload would be reduced a second time. Episodes end on several
+			// threads at once, so the counters change under one lock.
+			lock (countLock)
 			if (!e.Comic.IsStopped) {
 				SystemStatus.AnalyseingEpisodeCount--;
 				SystemStatus.DownloadingImageCount += e.Images.Count;
@@ -278,6 +286,7 @@ namespace UIControl {
 		}
 
 		private void ImageSaveStart(Image img) {
+			lock (countLock)
 			if (!img.Episode.Comic.IsStopped) {
 				SystemStatus.AnalyseingImageCount--;
 			}
@@ -287,6 +296,7 @@ namespace UIControl {
 		}
 
 		private void ImageSaveEnd(Image img) {
+			lock (countLock)
 			if (!img.Episode.Comic.IsStopped) {
 				SystemStatus.DownloadingImageCount--;
 				img.Episode.Comic.DownloadingImageCount--;

@@ -48,7 +48,7 @@ namespace UIControl.Controls
         //数据缓存，区分所有，收藏，常用
         ComicList _allComics = new ComicList();//allType
         private ComicList _comics;
-        private ComicList _currentComics;
+        private ComicList _currentComics = new ComicList();
 
         /// <summary>
         /// The timer raises Elapsed on a worker thread, so Invoke moves the work to the UI thread.
@@ -100,9 +100,10 @@ namespace UIControl.Controls
 
 
         /// <summary>
-        /// This getter has side effects. It sets _comics to the unfiltered list of the checked
-        /// button and _currentComics to the search-filtered result. Bind reads _comics for the
-        /// total count, so this must run first.
+        /// This getter has a side effect. It sets _comics to the unfiltered list of the checked
+        /// button and returns the search-filtered result. Bind reads _comics for the total count,
+        /// so this must run first. _currentComics stays the list that Bind last showed, which the
+        /// rows of lbComic index.
         /// </summary>
         private ComicList Comics
         {
@@ -123,8 +124,7 @@ namespace UIControl.Controls
 
                 if (_comics != null)
                 {
-                    _currentComics = _comics.FindAll(tbSearch.Text);
-                    return _currentComics;
+                    return _comics.FindAll(tbSearch.Text);
                 }
 
                 return null;
@@ -136,7 +136,7 @@ namespace UIControl.Controls
             get
             {
                 Comic comic = null;
-                ComicList comics = Comics;
+                ComicList comics = _currentComics;
                 if (lbComic.SelectedIndex >= 0 && lbComic.SelectedIndex < comics.Count)
                 {
                     comic = comics[lbComic.SelectedIndex];
@@ -173,7 +173,7 @@ namespace UIControl.Controls
                 return;
             }
 
-            ComicList comics = Comics;
+            ComicList comics = _currentComics;
             // This wraps from the last row back to the first: with 5 rows, 4 goes to 0. With no
             // selection (-1) it also goes to 0.
             int index = (lbComic.SelectedIndex + 1) % comics.Count;
@@ -332,9 +332,15 @@ namespace UIControl.Controls
 
                         // The counter brackets each write so other code can see that a database
                         // write is in progress.
-                        SystemStatus.UpdatingSqlCount++;
-                        SQLite.Instance.Update(comic);
-                        SystemStatus.UpdatingSqlCount--;
+                        System.Threading.Interlocked.Increment(ref SystemStatus.UpdatingSqlCount);
+                        try
+                        {
+                            SQLite.Instance.Update(comic);
+                        }
+                        finally
+                        {
+                            System.Threading.Interlocked.Decrement(ref SystemStatus.UpdatingSqlCount);
+                        }
                     }
 
                     Invoke(new ThreadDelegate(() =>
@@ -355,9 +361,15 @@ namespace UIControl.Controls
                         comic.EpisodeDownloadTimes = 0;
                         comic.DownloadTimes = 0;
 
-                        SystemStatus.UpdatingSqlCount++;
-                        SQLite.Instance.Update(comic);
-                        SystemStatus.UpdatingSqlCount--;
+                        System.Threading.Interlocked.Increment(ref SystemStatus.UpdatingSqlCount);
+                        try
+                        {
+                            SQLite.Instance.Update(comic);
+                        }
+                        finally
+                        {
+                            System.Threading.Interlocked.Decrement(ref SystemStatus.UpdatingSqlCount);
+                        }
                     }
 
                     Invoke(new ThreadDelegate(() =>
@@ -450,7 +462,7 @@ namespace UIControl.Controls
             LastMousePosition = e.Location;
 
             int index = -1;
-            ComicList comics = Comics;
+            ComicList comics = _currentComics;
             if (comics != null && comics.Count > 0)
             {
                 if (lbComic.ItemHeight != 0)

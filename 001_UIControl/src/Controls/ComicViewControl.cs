@@ -157,7 +157,7 @@ namespace UIControl.Controls
                     _label_latest = CreateLabel(key);
                 }
                 if (_comic != null)
-                    _label_latest.Content = _comic.FinishStatus;
+                    _label_latest.Content = _comic.Newest;
                 return _label_latest;
             }
         }
@@ -172,7 +172,7 @@ namespace UIControl.Controls
                     _label_lastdownload = CreateLabel(key);
                 }
                 if (_comic != null)
-                    _label_lastdownload.Content = _comic.FinishStatus;
+                    _label_lastdownload.Content = _comic.LastDownloadEpisodeName;
                 return _label_lastdownload;
             }
         }
@@ -330,6 +330,8 @@ namespace UIControl.Controls
 
         private void btnStart_Click(object sender, EventArgs e)
         {
+            if (_comic == null)
+                return;
             if (!_comic.IsDownloading || _comic.IsStopped)
             {
                 Log.Add("click start button");
