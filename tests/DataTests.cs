@@ -24,6 +24,11 @@ namespace ComicDown.Tests
             // Every site of SiteList has its comics, found again through the page address.
             foreach (Site site in SystemData.SiteList)
                 Assert.Equal(2, SystemData.ComicList.Count(c => c.Site == site));
+
+            // A refresh that fails part-way says so and leaves the table as it was.
+            var broken = new System.Collections.Generic.List<Comic>(SystemData.ComicList) { new Comic("无址", null, SystemData.SiteList[0]) };
+            Assert.ThrowsAny<System.Exception>(() => sql.UpdateComics(broken));
+            Assert.Equal(14, sql.CountComics());
         }
 
         [Fact]
@@ -40,6 +45,15 @@ namespace ComicDown.Tests
             Assert.Equal(7, Config.Retry_Times);
             Assert.Equal(Order.Desc, Config.Order);
             Assert.True(Config.FolderWithSiteName);
+
+            // A setting that can't be written fails the save, and nothing of the batch is kept.
+            int writes = SystemStatus.UpdatingSqlCount;
+            Config.Retry_Times = 3;
+            ConfigHelper.SetConfig(ConfigHelper.Page_ThreadLimit, null);
+            Assert.ThrowsAny<System.Exception>(() => ConfigHelper.Save());
+            Assert.Equal(writes, SystemStatus.UpdatingSqlCount);
+            Assert.Equal("7", SQLite.Instance.GetConfigs()[ConfigHelper.Retry_Times]);
+            Config.Retry_Times = 7;
 
             // Text that is no number gives the default.
             ConfigHelper.SetConfig(ConfigHelper.Page_ThreadLimit, "abc");
@@ -81,6 +95,18 @@ namespace ComicDown.Tests
             downloaded.DownloadTimes = 0;
             SQLite.Instance.Update(favourite);
             SQLite.Instance.Update(downloaded);
+        }
+
+        [Fact]
+        public void ThreadRunsOnlyUntilItsWorkEnds()
+        {
+            var release = new System.Threading.ManualResetEvent(false);
+            var thread = new Thread(() => release.WaitOne());
+            Assert.False(thread.IsRunning);
+            thread.Run();
+            StandIn.WaitFor(() => thread.IsRunning);
+            release.Set();
+            StandIn.WaitFor(() => !thread.IsRunning);
         }
 
         [Fact]

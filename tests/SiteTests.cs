@@ -44,7 +44,7 @@ namespace ComicDown.Tests
             Assert.Equal(author, comic.Author);
             Assert.Contains("连载", comic.FinishStatus.Replace("未完结", "连载"));
             Assert.Contains("冒险", comic.Introduction);
-            Assert.NotNull(comic.CoverImageUri);
+            Assert.Equal(Uri.UriSchemeHttp, comic.CoverImageUri.Scheme);
             Assert.Equal(3, comic.NewestEpisode.Index);
 
             Episode episode = comic.Episodes[0];
@@ -67,6 +67,19 @@ namespace ComicDown.Tests
             Assert.True(done.WaitOne(TimeSpan.FromMinutes(1)));
             StandIn.WaitFor(() => SystemData.ComicList.Count == 14);
             Assert.Equal("漫漫看", SystemData.ComicList.First(c => c.Name.Name == "明月故事").Site.Name);
+
+            // With the service out of reach the update still ends.
+            NetworkConfig.SetProxy("127.0.0.1", "1", "", "");
+            try
+            {
+                var failed = new ManualResetEvent(false);
+                SystemData.RefreshComicList(() => failed.Set());
+                Assert.True(failed.WaitOne(TimeSpan.FromMinutes(1)));
+            }
+            finally
+            {
+                NetworkConfig.SetProxy("127.0.0.1", _standIn.Port.ToString(), "", "");
+            }
         }
 
         [Fact]

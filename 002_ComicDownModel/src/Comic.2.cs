@@ -83,6 +83,7 @@ namespace ComicDown.Model
                 CoverImageThreadPool.Add((o) =>
                 {
                     WebClient wc = new WebClient();
+                    wc.DownloadFileCompleted += (s, e) => wc.Dispose();
                     wc.DownloadFileAsync(CoverImageUri, filename);
                 });
                 return CoverImageUri.ToString();
@@ -213,6 +214,11 @@ namespace ComicDown.Model
         {
             foreach (Episode episode in Episodes)
             {
+                // Taken off first, so a second Save does not attach the handlers twice.
+                episode.OnImageSaveStart -= OnImageSaveStart;
+                episode.OnImageSaveEnd -= OnImageSaveEnd;
+                episode.OnEpisodeSaveStart -= OnEpisodeSaveStart;
+                episode.OnEpisodeSaveEnd -= OnEpisodeSaveEnd;
                 episode.OnImageSaveStart += OnImageSaveStart;
                 episode.OnImageSaveEnd += OnImageSaveEnd;
 
@@ -242,7 +248,7 @@ namespace ComicDown.Model
 
         protected override void FillData()
         {
-            SystemStatus.AnalyseingComicCount++;
+            Interlocked.Increment(ref SystemStatus.AnalyseingComicCount);
             int failTime = 0;
             // Exceptions from the analysis are swallowed, so the counter below is always
             // decremented.
@@ -261,7 +267,7 @@ namespace ComicDown.Model
             {
                 failTime++;
             }
-            SystemStatus.AnalyseingComicCount--;
+            Interlocked.Decrement(ref SystemStatus.AnalyseingComicCount);
         }
 
         protected override ThreadPool ThreadPool

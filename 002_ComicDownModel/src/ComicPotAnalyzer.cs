@@ -60,8 +60,6 @@ namespace ComicDown.Model
                     Site = page.Site
                 }
                 );
-
-                break;
             }
 
             return tmp;
@@ -129,7 +127,7 @@ namespace ComicDown.Model
 
                 Uri comicUri = new Uri(comicUrl);
 
-                Comic data = tmpComics.Find(o => o.PageUrl.ToString().StartsWith(comicUri.ToString()) || comicUri.ToString().StartsWith(o.PageUrl.ToString()));
+                Comic data = tmpComics.Find(o => UriHelper.EqualPages(o.PageUrl, comicUri));
                 if (data != null)
                 {
                     continue;
@@ -257,7 +255,7 @@ namespace ComicDown.Model
             var introductionNode = page.HtmlDocument.DocumentNode.QuerySelector("div#Intro > div");
             if (introductionNode != null)
             {
-                string tmpIntro = introductionNode.InnerText.Trim().Replace("<br>", "\r\n").Replace("&nbsp;", " ");
+                string tmpIntro = introductionNode.InnerHtml.Trim().Replace("<br>", "\r\n").Replace("&nbsp;", " ");
                 comicPage.Comic.Introduction = tmpIntro;
             }
 
@@ -267,7 +265,7 @@ namespace ComicDown.Model
             if (comicPage.Comic.CoverImageUri == null && coverImageNode != null)
             {
                 string imageSrc = coverImageNode.Attributes["src"].Value;
-                comicPage.Comic.CoverImageUri = new Uri(imageSrc);
+                comicPage.Comic.CoverImageUri = new Uri(UriHelper.Combine(page.Url.AbsoluteUri, imageSrc));
             }
 
             return comicPage.Comic;
@@ -290,7 +288,7 @@ namespace ComicDown.Model
                 if (script.Contains("IMGP1"))
                 {
                     int startIndex = script.IndexOf("PAGE");
-                    int endIndex = script.IndexOf(';') - startIndex - 1;
+                    int endIndex = script.IndexOf(';') - startIndex;
                     script = script.Substring(startIndex, endIndex);
 
                     string[] pairs = script.Split(",".ToCharArray());

@@ -416,8 +416,9 @@ namespace ComicDown.Model
         {
             get
             {
-                // Default 2048; stored as text through value.ToString().
-                return ConfigHelper.GetConfig("ConnectionSpeedLimit", 2048);
+                // Default 2048; stored as text through value.ToString(), fraction included.
+                decimal limit;
+                return decimal.TryParse(ConfigHelper.GetConfig("ConnectionSpeedLimit", "2048"), out limit) ? limit : 2048;
             }
             set
             {

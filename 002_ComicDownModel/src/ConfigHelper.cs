@@ -50,9 +50,15 @@ namespace ComicDown.Model
         /// </summary>
         public static void Save()
         {
-            SystemStatus.UpdatingSqlCount++;
-            SQL.InsertOrUpdateAll(configs);
-            SystemStatus.UpdatingSqlCount--;
+            System.Threading.Interlocked.Increment(ref SystemStatus.UpdatingSqlCount);
+            try
+            {
+                SQL.InsertOrUpdateAll(configs);
+            }
+            finally
+            {
+                System.Threading.Interlocked.Decrement(ref SystemStatus.UpdatingSqlCount);
+            }
         }
 
         public static void SetConfig(String key, String value)

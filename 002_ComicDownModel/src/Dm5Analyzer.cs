@@ -241,15 +241,17 @@ namespace ComicDown.Model
 
             string ps = string.Format("d={0:R}&cid={1}&page={2}&language=1&key={3}", DateTime.Now, cid, (page as ImagePage).Image.Index, key);
 
-            WebClient wc = new WebClient();
-            wc.Headers["User-Agent"] = "Mozilla/5.0 (Windows; U; Windows NT 6.1; zh-CN; rv:1.9.2.16) Gecko/20110319 Firefox/3.6.16";
-            wc.Headers["X-Requested-With"] = "XMLHttpRequest";
-            wc.Headers["Referer"] = page.Url.AbsoluteUri;
-            wc.Headers["Accept-Charset"] = "ISO-8859-1,utf-8;q=0.7,*;q=0.7";
-
             byte[] resData;
-            path = path + "?" + ps;
-            resData = wc.DownloadData(path);
+            using (WebClient wc = new WebClient())
+            {
+                wc.Headers["User-Agent"] = "Mozilla/5.0 (Windows; U; Windows NT 6.1; zh-CN; rv:1.9.2.16) Gecko/20110319 Firefox/3.6.16";
+                wc.Headers["X-Requested-With"] = "XMLHttpRequest";
+                wc.Headers["Referer"] = page.Url.AbsoluteUri;
+                wc.Headers["Accept-Charset"] = "ISO-8859-1,utf-8;q=0.7,*;q=0.7";
+
+                path = path + "?" + ps;
+                resData = wc.DownloadData(path);
+            }
             var res = Encoding.UTF8.GetString(resData);
 
             JintEngine je = new JintEngine();

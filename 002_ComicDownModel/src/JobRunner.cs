@@ -110,10 +110,11 @@ namespace ComicDown.Model
         /// </summary>
         protected void Run()
         {
-            InitRunningList();
-
+            // One lock over counting, adding and starting, so two callers can't both add threads
+            // up to the limit.
             lock (_runningList)
             {
+                InitRunningList();
                 foreach (Thread child_thread in _runningList)
                 {
                     if (!child_thread.IsRunning)

@@ -276,8 +276,9 @@ namespace ComicDown.Model
                 foreach (HtmlNode node in nodeList)
                 {
                     String url = UriHelper.Combine(page.Url.AbsoluteUri, node.Attributes["src"].Value);
-                    WebClient wc = new WebClient() { Encoding = page.Encoding };
-                    String jscode = wc.DownloadString(url);
+                    String jscode;
+                    using (WebClient wc = new WebClient() { Encoding = page.Encoding })
+                        jscode = wc.DownloadString(url);
 
                     Regex patternServer = new Regex("{(.+)='(.+)';}");
                     MatchCollection matches = patternServer.Matches(jscode);

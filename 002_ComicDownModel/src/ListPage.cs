@@ -49,8 +49,15 @@ namespace ComicDown.Model
                         {
                             string[] v = line.Split(new string[]{"|||"}, StringSplitOptions.RemoveEmptyEntries);
 
-                            Site site = SystemData.GetSite(new Uri(v[1]));
-                            newComic.Add(new Comic(v[2], v[3], new Uri(v[4]), site));
+                            // A malformed line is skipped; the rest of the page is kept.
+                            try
+                            {
+                                Site site = SystemData.GetSite(new Uri(v[1]));
+                                newComic.Add(new Comic(v[2], v[3], new Uri(v[4]), site));
+                            }
+                            catch (Exception)
+                            {
+                            }
                         }
                     }
                 }
@@ -66,11 +73,12 @@ namespace ComicDown.Model
             NameValueCollection values = new NameValueCollection();
             values["p"] = PageIndex.ToString();
 
-            WebClient client = new WebClient();
+            using (WebClient client = new WebClient())
+            {
+                var result = client.UploadValues(this.Url, "post", values);
 
-            var result = client.UploadValues(this.Url, "post", values);
-
-            return result;
+                return result;
+            }
         }
 
         protected override void LoadHtml()

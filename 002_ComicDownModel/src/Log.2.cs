@@ -148,7 +148,7 @@ namespace ComicDown.Model
 
         public static void SaveAll()
         {
-            while (ThreadPool.RunningCount > 0 && ThreadPool.WaitingCount > 0)
+            while (ThreadPool.RunningCount > 0 || ThreadPool.WaitingCount > 0)
                 System.Threading.Thread.Sleep(500);
             Save();
         }

@@ -162,13 +162,13 @@ namespace ComicDown.Model
                 //&nbsp;韩语&nbsp; | &nbsp;&nbsp;&nbsp;未完待续
                 comicPage.Comic.Author = arrs[0].Trim().Substring(4);
 
-                // Any status text that lacks 未完结 is recorded as 已完结.
-                comicPage.Comic.FinishStatus = arrs[3].Contains("未完结") ? "未完结" : "已完结";
+                // Status text with 未完结 or 未完待续 is recorded as 未完结, any other as 已完结.
+                comicPage.Comic.FinishStatus = arrs[3].Contains("未完结") || arrs[3].Contains("未完待续") ? "未完结" : "已完结";
             }
             node = page.HtmlDocument.DocumentNode.QuerySelector("div.comic_intro_right > p");
             if (node != null)
             {
-                string text = node.InnerText.Replace("<br>", "\r\n").Replace("&nbsp;", " ");
+                string text = node.InnerHtml.Replace("<br>", "\r\n").Replace("&nbsp;", " ");
                 comicPage.Comic.Introduction = text;
             }
             node = page.HtmlDocument.DocumentNode.QuerySelector("div.comic_intro_left img");

@@ -312,6 +312,7 @@ namespace ComicDown.Model
                     catch
                     {
                         transaction.Rollback();
+                        throw;
                     }
                 }
             }
@@ -349,6 +350,7 @@ namespace ComicDown.Model
             catch
             {
                 transaction.Rollback();
+                throw;
             }
             finally
             {
@@ -395,6 +397,7 @@ namespace ComicDown.Model
                     catch
                     {
                         transaction.Rollback();
+                        throw;
                     }
                 }
             }
@@ -566,7 +569,7 @@ namespace ComicDown.Model
             {
                 var sql = string.Format("select count(*) from Comics");
                 command.CommandText = sql;
-                IDataReader query1 = command.ExecuteReader();
+                using (IDataReader query1 = command.ExecuteReader())
                 while (query1.Read()) {
                     // 读出数据
                     return query1.GetInt32(0);
@@ -699,6 +702,7 @@ namespace ComicDown.Model
                 catch
                 {
                     transaction.Rollback();
+                    throw;
                 }
             }
             return count;
@@ -743,6 +747,7 @@ namespace ComicDown.Model
                 catch
                 {
                     transaction.Rollback();
+                    throw;
                 }
             }
             return count;
@@ -783,6 +788,7 @@ namespace ComicDown.Model
                 catch
                 {
                     transaction.Rollback();
+                    throw;
                 }
             }
             return count;

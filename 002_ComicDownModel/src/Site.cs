@@ -60,19 +60,23 @@ namespace ComicDown.Model
 
         public List<String> FindAll(String key)
         {
-            // An empty key returns every comic name.
+            // An empty key returns every comic name. AddComics may be adding on another thread.
             String filter = key.ToLower();
-            if (string.IsNullOrEmpty(filter))
+            lock (Comics)
             {
-                return GetComicNameList(Comics);
+                if (string.IsNullOrEmpty(filter))
+                {
+                    return GetComicNameList(Comics);
+                }
+                return GetComicNameList(Comics.FindAll(o => o.Name.Contains(filter)));
             }
-            return GetComicNameList(Comics.FindAll(o => o.Name.Contains(filter)));
         }
 
 
         public List<String> GetComicNameList()
         {
-            return GetComicNameList(Comics);
+            lock (Comics)
+                return GetComicNameList(Comics);
         }
 
         public List<String> GetComicNameList(List<Comic> comics)

@@ -60,9 +60,15 @@ namespace ComicDown.Model
         {
             new Thread(() =>
             {
-                SystemStatus.UpdatingSqlCount++;
-                ConfigHelper.SQL.UpdateComics(ComicList);
-                SystemStatus.UpdatingSqlCount--;
+                System.Threading.Interlocked.Increment(ref SystemStatus.UpdatingSqlCount);
+                try
+                {
+                    ConfigHelper.SQL.UpdateComics(ComicList);
+                }
+                finally
+                {
+                    System.Threading.Interlocked.Decrement(ref SystemStatus.UpdatingSqlCount);
+                }
             }).Run();
         }
         public delegate void DoneEvent();
@@ -83,7 +89,7 @@ namespace ComicDown.Model
         {
             ThreadPool.Add(o =>
             {
-                // Any exception ends this page silently and can stop the chain before done runs.
+                // Any exception ends the chain at this page; done still runs.
                 try
                 {
                     var listPage = new ListPage();
@@ -108,7 +114,13 @@ namespace ComicDown.Model
                     };
                     listPage.RunAnalyseNoThread();
                 }
-                catch { }
+                catch
+                {
+                    if (done != null)
+                    {
+                        done();
+                    }
+                }
             });
             return 0;
         }
@@ -116,14 +128,15 @@ namespace ComicDown.Model
         {
             foreach (var site in SiteList)
             {
-                // A new handler is attached on every call and never removed. Calling this twice
-                // adds each later batch once per call.
-                site.OnComicsAdded += s =>
-                {
-                    ComicList.AddRange(s.Comics);
-                };
+                // Taken off first, so a second call does not attach the handler twice.
+                site.OnComicsAdded -= AddSiteComics;
+                site.OnComicsAdded += AddSiteComics;
                 site.LoadComics();
             }
+        }
+        static void AddSiteComics(Site s)
+        {
+            ComicList.AddRange(s.Comics);
         }
         /// <summary>
         /// 初始化列表

@@ -171,7 +171,7 @@ namespace ComicDown.Model
                 if (_thread != null)
                 {
                     var state = _thread.ThreadState;
-                    return (state & ThreadState.Running) == ThreadState.Running;
+                    return (state & (ThreadState.Unstarted | ThreadState.Stopped | ThreadState.Aborted)) == 0;
                 }
                 return false;
             }

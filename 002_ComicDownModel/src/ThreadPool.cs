@@ -94,7 +94,7 @@ namespace ComicDown.Model
         {
             // A runner already on this key is preferred over an idle one (Key null). The job waits
             // only when neither exists.
-            var jr = _jobRunnerList.Find(o => o.Key == job.Key) ?? _jobRunnerList.Find(o => o.Key == null);
+            var jr = _jobRunnerList.Find(o => Equals(o.Key, job.Key)) ?? _jobRunnerList.Find(o => o.Key == null);
 
             if (jr == null)
             {
@@ -126,7 +126,7 @@ namespace ComicDown.Model
             lock (_jobRunnerList)
             {
                 // Matching runners are collected under the lock and stopped outside it.
-                jrs = _jobRunnerList.FindAll(o => o.Key == key);
+                jrs = _jobRunnerList.FindAll(o => Equals(o.Key, key));
             }
             foreach (JobRunner jobRunner in jrs)
             {

@@ -47,9 +47,11 @@ namespace ComicDown.Model
         {
             var nv = new NameValueCollection();
             nv["v"] = CryptHelper.Encode(Config.UniqueKey + "|||" + Config.Version.ToString());
-            var wc = new WebClient();
-            var bytes = wc.UploadValues(Url, "post", nv);
-            return bytes;
+            using (var wc = new WebClient())
+            {
+                var bytes = wc.UploadValues(Url, "post", nv);
+                return bytes;
+            }
         }
         protected override void LoadHtml()
         {

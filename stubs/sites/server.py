@@ -145,7 +145,7 @@ def letters(site):
 
 def comicspot(parts, query):
     if parts == []:
-        keys = "".join("<a class=\"key\" href=\"/list/%s/1/\">%s</a>" % (k, k) for k in ["ALL"] + letters("漫点"))
+        keys = "".join("<a class=\"key\" href=\"/list/%s/1/\">%s</a>" % (k, k) for k in letters("漫点"))
         return html("<div class=\"comicIndex\"><div class=\"pron\">%s</div></div>" % keys)
     if parts[0] == "list":
         key, page = parts[1], int(parts[2])
@@ -157,10 +157,10 @@ def comicspot(parts, query):
     if len(parts) == 2:
         eps = "".join("<a href=\"/comic/%s/%d/\">%s %s</a>" % (c["id"], e["number"], c["name"], e["title"]) for e in c["episodes"])
         return html("<h3 id=\"Infos\"><span>%s</span><span>作者：<a href=\"#\">%s</a></span><span>类型</span><span>状态：<b>%s</b></span></h3>"
-                    "<div id=\"Intro\"><div>%s</div></div><a id=\"CoverLink\" href=\"#\"><img src=\"%s\"></a><div id=\"Chapters\">%s</div>"
-                    % (c["name"], c["author"], c["status"], c["intro"], cover(c), eps))
+                    "<div id=\"Intro\"><div>%s</div></div><a id=\"CoverLink\" href=\"#\"><img src=\"/cover/%s.png\"></a><div id=\"Chapters\">%s</div>"
+                    % (c["name"], c["author"], c["status"], c["intro"], c["id"], eps))
     e = episode(c, parts[2])
-    return html("<script>var PAGE=1,PAGES=%d,IMGP1=\"http://img.comicspot.net/%s/%d/p001.png\";</script>" % (e["pages"], c["id"], e["number"]))
+    return html("<script>var PAGE=1,IMGP1=\"http://img.comicspot.net/%s/%d/p001.png\",PAGES=%d;</script>" % (c["id"], e["number"], e["pages"]))
 
 
 def bengou(parts, query):
@@ -212,7 +212,7 @@ def manmankan(parts, query, host):
     eps = "".join("<a href=\"http://manhua.manmankan.com/html/%s/%d.html\">%s%s</a>" % (c["id"], e["number"], c["name"], e["title"]) for e in c["episodes"])
     return html("<div class=\"comic_intro_left\"><img src=\"%s\"></div><div class=\"comic_intro_right\"><p>%s</p></div>"
                 "<div class=\"comic_detail\">作者 :%s | 出版社 :无 | 语言 :中文 | %s</div><table class=\"list_bg_table\"><tr><td>%s</td></tr></table>"
-                % (cover(c), c["intro"], c["author"], "未完结" if c["status"] == "连载中" else c["status"], eps))
+                % (cover(c), c["intro"], c["author"], "未完待续" if c["status"] == "连载中" else c["status"], eps))
 
 
 def kukudm(parts, query):
