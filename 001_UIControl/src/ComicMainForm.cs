@@ -211,17 +211,17 @@ namespace UIControl {
 			// For example, selecting 3 episodes adds 3 to both counts. Each EpisodeAnalyseEnd then
 			// takes 1 from the analysing count and adds that episode's image count.
 			lock (countLock) {
-			SystemStatus.AnalyseingEpisodeCount += count;
-			SystemStatus.AllAnalyseEpisodeCount += count;
-			if (comic != null) {
-				comic.AnalysingEpisodeCount += count;
-				comic.AlldownloadEpisodeCount += count;
-				comic.DownloadTimes++;
-				SystemData.DownloadingComic.Add(comic);
-				SystemStatus.AllDownloadComicCount++;
-				comic.IsStopped = false;
-				comic.IsDownloading = true;
-			}
+				SystemStatus.AnalyseingEpisodeCount += count;
+				SystemStatus.AllAnalyseEpisodeCount += count;
+				if (comic != null) {
+					comic.AnalysingEpisodeCount += count;
+					comic.AlldownloadEpisodeCount += count;
+					comic.DownloadTimes++;
+					SystemData.DownloadingComic.Add(comic);
+					SystemStatus.AllDownloadComicCount++;
+					comic.IsStopped = false;
+					comic.IsDownloading = true;
+				}
 			}
 			this.comicViewControl.BeginDownload();
 			this.UpdateNumberStatus();
@@ -236,20 +236,20 @@ namespace UIControl {
 
 		public void StopDownload(Comic comic) {
 			lock (countLock) {
-			SystemStatus.AllDownloadComicCount--;
-			SystemStatus.AllAnalyseEpisodeCount -= comic.AlldownloadEpisodeCount;
-			SystemStatus.AnalyseingEpisodeCount -= comic.AnalysingEpisodeCount;
-			SystemStatus.AllDownloadImageCount -= comic.AllDownloadImageCount;
-			SystemStatus.DownloadingImageCount -= comic.DownloadingImageCount;
-			SystemData.DownloadingComic.Remove(comic);
-			// IsStopped is set under the same lock as the callbacks' counter updates, so a
-			// callback either counts before the totals above are taken out or skips its update.
-			comic.IsStopped = true;
-			comic.FinishedImageCount = 0;
-			comic.DownloadingImageCount = 0;
-			comic.AllDownloadImageCount = 0;
-			comic.AnalysingEpisodeCount = 0;
-			comic.AlldownloadEpisodeCount = 0;
+				SystemStatus.AllDownloadComicCount--;
+				SystemStatus.AllAnalyseEpisodeCount -= comic.AlldownloadEpisodeCount;
+				SystemStatus.AnalyseingEpisodeCount -= comic.AnalysingEpisodeCount;
+				SystemStatus.AllDownloadImageCount -= comic.AllDownloadImageCount;
+				SystemStatus.DownloadingImageCount -= comic.DownloadingImageCount;
+				SystemData.DownloadingComic.Remove(comic);
+				// IsStopped is set under the same lock as the callbacks' counter updates, so a
+				// callback either counts before the totals above are taken out or skips its update.
+				comic.IsStopped = true;
+				comic.FinishedImageCount = 0;
+				comic.DownloadingImageCount = 0;
+				comic.AllDownloadImageCount = 0;
+				comic.AnalysingEpisodeCount = 0;
+				comic.AlldownloadEpisodeCount = 0;
 			}
 			ThreadPoolFactory.Stop(comic);
 			this.Invoke(new ThreadDelegate(() => {
