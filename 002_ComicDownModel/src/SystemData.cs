@@ -82,7 +82,7 @@ namespace ComicDown.Model
         }
         /// <summary>
         /// Pages form a chain starting at index 0. Each page queues the next through GetNext as a
-        /// new pool job rather than looping here. done runs only when a page reports Done. The
+        /// new pool job rather than looping here. done runs when a page reports Done or fails. The
         /// return value is always 0.
         /// </summary>
         static int _refreshComicListFromPage(int index, DoneEvent done)
