@@ -153,7 +153,7 @@ namespace UIControl.Controls
                 return;
             }
 
-            ComicList comics = Comics;
+            ComicList comics = _currentComics;
             // When the comic is not in the filtered list, the first row is selected instead.
             int index = comics.IndexOf(comic);
             if (index >= 0)
