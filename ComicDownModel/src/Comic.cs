@@ -1,180 +1,395 @@
-using ComicDown.Model.Exceptions;
-using System.Collections.Generic;
 using System;
+using System.Collections.Generic;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Linq;
-using Utilities;
-
+using System.Linq.Expressions;
+using System.Net;
+using System.Text;
+using System.Threading;
+using ComicDown.Model;
+using HtmlAgilityPack;
+using IComparer = System.Collections.IComparer;
 
 namespace ComicDown.Model
 {
     /// <summary>
-    /// Orders by DownloadTimes, with EpisodeDownloadTimes breaking ties; the order is ascending.
+    /// A comic on one site. Its episodes and author are filled by running a ComicPage analysis on
+    /// PageUrl.
     /// </summary>
-    public class ComicCommonComparer : IComparer<Comic>
+    public class Comic : DataModelBase
     {
+        private List<Episode> _episodes;
+        public List<Episode> Episodes
+        {
+            get
+            {
+                // Created on first read so callers and the lock in AddEpisodes never see null.
+                // Assigning a new list changes the object that lock uses.
+                if (_episodes == null)
+                {
+                    _episodes = new List<Episode>();
+                }
+                return _episodes;
+            }
+            set
+            {
+                _episodes = value;
+            }
+        }
 
-        public int Compare(Comic x, Comic y)
+        public NameValue Name
         {
-            int r;
-            r = x.DownloadTimes.CompareTo(y.DownloadTimes);
-            if (r == 0)
-                r = x.EpisodeDownloadTimes.CompareTo(y.EpisodeDownloadTimes);
-            return r;
+            get;
+            set;
         }
-    }
-    /// <summary>
-    /// Comic list kept sorted by name after each batch add, with observers notified of changes.
-    /// </summary>
-    public class ComicList : List<Comic>, IObservable
-    {
-        /// <summary>
-        /// 观察者列表
-        /// </summary>
-        private List<IObserver<IObservable>> Observers = new List<IObserver<IObservable>>();
 
-        public ComicList() : base() { }
-        public ComicList(IEnumerable<Comic> list) : base()
+
+        public string CoverImageBasePath
         {
-            AddRange(list);
-        }
-        public ComicList(IEnumerable<Comic> list, bool IsCheckDuplicate) : base()
-        {
-            AddRange(list, IsCheckDuplicate);
+            get
+            {
+                string basePath = Config.CoverBasePath;
+                return basePath;
+            }
         }
         /// <summary>
-        /// With IsCheck true, duplicates are skipped. With false, everything is appended, re-sorted
-        /// by name and notified, even for an empty range.
+        /// Returns the cached local file if it exists and is non-empty. Otherwise it queues a
+        /// download and returns the remote URI so the caller still has something to show. Example:
+        /// Name "Foo" and a URI ending in "/img/cover.jpg" give "Foo_cover.jpg" under
+        /// CoverBasePath.
         /// </summary>
-        public void AddRange(IEnumerable<Comic> range, bool IsCheck)
+        public string CoverImagePath
         {
-            if (IsCheck)
-                AddRange(range);
+            get
+            {
+                if (CoverImageUri == null)
+                {
+                    return string.Empty;
+                }
+                string name = System.IO.Path.GetFileName(CoverImageUri.AbsolutePath);
+                name = (string)Name + "_" + name;
+                string filename = Path.Combine(CoverImageBasePath, name);
+                FileInfo fi = new FileInfo(filename);
+                // A zero-length file counts as missing and is downloaded again.
+                if (fi.Exists && fi.Length > 0)
+                {
+                    return filename;
+                }
+                if (!Directory.Exists(CoverImageBasePath))
+                {
+                    Directory.CreateDirectory(CoverImageBasePath);
+                }
+                CoverImageThreadPool.Add((o) =>
+                {
+                    WebClient wc = new WebClient();
+                    wc.DownloadFileCompleted += (s, e) => wc.Dispose();
+                    wc.DownloadFileAsync(CoverImageUri, filename);
+                });
+                return CoverImageUri.ToString();
+            }
+        }
+        /// <summary>
+        /// Shared by every comic, so all cover downloads go through one pool.
+        /// </summary>
+        private static ThreadPool CoverImageThreadPool = new ThreadPool(2, 1);
+
+        public Uri CoverImageUri { get; set; }
+
+        public string Author { get; set; }
+
+        public string Newest
+        {
+            get
+            {
+                if (NewestEpisode != null)
+                {
+                    return NewestEpisode.Name;
+                }
+                return string.Empty;
+            }
+        }
+
+        public string FinishStatus { get; set; }
+
+        public string Introduction { get; set; }
+
+        public Uri PageUrl { get; set; }
+
+        public Site Site { get; set; }
+
+        public bool DirectoryExists
+        {
+            get
+            {
+                string path = this.GetPath();
+                bool ret = Directory.Exists(path);
+                return ret;
+            }
+        }
+
+
+        public Comic()
+        {
+
+        }
+
+        public Comic(string name, Uri url, Site site)
+            : this(name, Utilities.ChineseCharHelper.GetPinyin(name), url, site)
+        {
+
+        }
+
+        public Comic(string name, string pinyin, Uri url, Site site)
+        {
+            // The name becomes part of folder and cover file names, so it goes through
+            // ClearFileName first.
+            Name = (NameValue)Utilities.FileHelper.ClearFileName(name);
+            Name.PinYinName = pinyin;
+            PageUrl = url;
+            Site = site;
+        }
+
+        public string GetPath()
+        {
+            // Example: comic "Foo" on site "SiteA" gives "Foo[SiteA]" under BasePath.
+            if (Config.FolderWithSiteName)
+            {
+                string name = string.Format("{1}[{0}]", Site.Name, Name);
+                return Path.Combine(Config.BasePath, name);
+            }
             else
             {
-                base.AddRange(range);
-                base.Sort((Comic a, Comic b) =>
-                {
-                    return a.Name.CompareTo(b.Name);
-                });
-                Notify();
+                return Path.Combine(Config.BasePath, (string)Name);
             }
         }
+
         /// <summary>
-        /// 检查重复的添加
+        /// Episodes are matched by page URL, and an existing entry is kept over an incoming
+        /// duplicate. The list is re-sorted by Index, ascending, after each batch.
         /// </summary>
-        /// <param name="range"></param>
-        public void AddRange(IEnumerable<Comic> range)
+        public void AddEpisodes(IEnumerable<Episode> episodes)
         {
-            // Sites and list pages add from several threads at once.
-            lock (this)
+            lock (Episodes)
             {
-                int i = 0;
-                foreach (var comic in range)
+                foreach (Episode episode in episodes)
                 {
-                    // A comic is a duplicate only when both its name and its page match. Comics added
-                    // earlier in this same loop also count.
-                    if (this.Find(o => o.Name.Name.Equals(comic.Name.Name) && UriHelper.EqualPages(o.PageUrl, comic.PageUrl)) == null)
+                    if (Episodes.Find(o => Utilities.UriHelper.EqualPages(o.PageUrl, episode.PageUrl)) == null)
                     {
-                        this.Add(comic);
-                        i++;
+                        Episodes.Add(episode);
                     }
                 }
-                // Sort and notify only when something was added, so a batch of duplicates fires no
-                // update.
-                if (i> 0)
+                Episodes.Sort((a, b) => a.Index.CompareTo(b.Index));
+            }
+        }
+
+        public event ComicEvent OnComicSaveStart;
+        public event ComicEvent OnComicSaveEnd;
+
+        public event EpisodeEvent OnEpisodeSaveStart;
+        public event EpisodeEvent OnEpisodeSaveEnd;
+
+        public event ImageEvent OnImageSaveStart;
+        public event ImageEvent OnImageSaveEnd;
+
+        public void Save()
+        {
+            if (OnComicSaveStart != null)
+            {
+                OnComicSaveStart(this);
+            }
+            // OnComicSaveEnd is raised as soon as GetData returns. It does not wait on anything in
+            // this callback.
+            GetData((data) =>
+            {
+                SaveEpisodes();
+            });
+            if (OnComicSaveEnd != null)
+            {
+                OnComicSaveEnd(this);
+            }
+        }
+
+        private void SaveEpisodes()
+        {
+            foreach (Episode episode in Episodes)
+            {
+                // Taken off first, so a second Save does not attach the handlers twice.
+                episode.OnImageSaveStart -= OnImageSaveStart;
+                episode.OnImageSaveEnd -= OnImageSaveEnd;
+                episode.OnEpisodeSaveStart -= OnEpisodeSaveStart;
+                episode.OnEpisodeSaveEnd -= OnEpisodeSaveEnd;
+                episode.OnImageSaveStart += OnImageSaveStart;
+                episode.OnImageSaveEnd += OnImageSaveEnd;
+
+                episode.OnEpisodeSaveStart += OnEpisodeSaveStart;
+                episode.OnEpisodeSaveEnd += OnEpisodeSaveEnd;
+
+                episode.Save();
+            }
+        }
+
+        public override bool IsFilled
+        {
+            get
+            {
+                // A comic with no episodes or no author counts as unfilled.
+                if (Episodes.Count == 0)
                 {
-                    this.Sort((Comic a, Comic b) =>
+                    return false;
+                }
+                if (string.IsNullOrEmpty(Author))
+                {
+                    return false;
+                }
+                return true;
+            }
+        }
+
+        protected override void FillData()
+        {
+            Interlocked.Increment(ref SystemStatus.AnalyseingComicCount);
+            int failTime = 0;
+            // Exceptions from the analysis are swallowed, so the counter below is always
+            // decremented.
+            try
+            {
+                var cp = new ComicPage()
+                {
+
+                    Url = PageUrl,
+                    Comic = this,
+                    Site = Site
+                };
+                cp.RunAnalyseNoThread();
+            }
+            catch
+            {
+                failTime++;
+            }
+            Interlocked.Decrement(ref SystemStatus.AnalyseingComicCount);
+        }
+
+        protected override ThreadPool ThreadPool
+        {
+            get
+            {
+                return ThreadPoolFactory.ThreadPoolForComic;
+            }
+        }
+
+        protected override object ThreadKey
+        {
+            get
+            {
+                return this;
+            }
+        }
+
+        public int AnalysingEpisodeCount;
+        public int AlldownloadEpisodeCount;
+        public int AllDownloadImageCount;
+        public int DownloadingImageCount;
+        public int FinishedImageCount;
+        public bool IsDownloading;
+
+        /// <summary>
+        /// True only while downloading, with no episode still being analysed and every counted
+        /// image finished.
+        /// </summary>
+        public bool IsDownloadDone
+        {
+            get
+            {
+                bool ret = this.IsDownloading;
+                ret = ret && this.AnalysingEpisodeCount == 0;
+                ret = ret && this.AllDownloadImageCount == this.FinishedImageCount;
+                return ret;
+            }
+        }
+
+        public bool IsStopped { get; set; }
+
+        public int DownloadTimes { get; set; }
+        public int EpisodeDownloadTimes { get; set; }
+
+        private string _lastDownloadEpisodeName = string.Empty;
+        public string LastDownloadEpisodeName
+        {
+            get
+            {
+                // A live episode takes precedence over the stored name. The Chinese text ("no
+                // record") is shown when neither is set.
+                if (LastDownloadEpisode == null)
+                {
+                    if (string.IsNullOrEmpty(_lastDownloadEpisodeName))
                     {
-                        return a.Name.CompareTo(b.Name);
-                    });
-                    Notify();
+                        return "没有记录";
+                    }
+                    return _lastDownloadEpisodeName;
+                }
+                return LastDownloadEpisode.Name;
+            }
+            set
+            {
+                _lastDownloadEpisodeName = value;
+            }
+        }
+
+        public Episode LastDownloadEpisode { get; set; }
+
+        public bool IsFavourite { get; set; }
+
+        public override int GetHashCode()
+        {
+            // Comics with the same name on the same site hash alike.
+            StringBuilder sb = new StringBuilder(Name.ToString());
+            sb.Append(Site.Name);
+            return sb.ToString().GetHashCode();
+        }
+
+        public bool IsInformed { get; set; }
+        private Informer _informer { get; set; }
+        public Episode NewestEpisode { get; set; }
+        public void StartInform(int second, Something thing, bool isDownload)
+        {
+            // Any running informer is stopped first, so a comic has at most one.
+            StopInform();
+            _informer = new Informer(this, second, thing, isDownload);
+        }
+
+        public void StopInform()
+        {
+            if (_informer != null)
+            {
+                _informer.Stop();
+                _informer = null;
+            }
+        }
+
+        /// <summary>
+        /// Snapshots the episodes and re-runs FillData directly. If the count grew, the last
+        /// episode in list order that is absent from the snapshot becomes NewestEpisode. Otherwise
+        /// NewestEpisode is left unchanged.
+        /// </summary>
+        public void Refresh()
+        {
+            Episode[] eps = new Episode[Episodes.Count];
+            Episodes.CopyTo(eps);
+
+            FillData();
+            if (Episodes.Count > eps.Length)
+            {
+                for (int i = Episodes.Count - 1; i >= 0; i--)
+                {
+                    Episode ep = Episodes[i];
+                    if (!Utilities.ArrayHelper.Contains<Episode>(eps, ep))
+                    {
+                        NewestEpisode = ep;
+                        return;
+                    }
                 }
             }
         }
-        /// <summary>
-        /// 通过name查找
-        /// </summary>
-        /// <param name="filter"></param>
-        /// <returns></returns>
-        public ComicList FindAll(string filter)
-        {
-            // An empty filter returns this list itself, not a copy.
-            if (string.IsNullOrEmpty(filter))
-                return this;
-
-            // The false flag skips the duplicate check, since the matches all come from this list
-            // already.
-            return new ComicList(base.FindAll(o => o.Name.Contains(filter)), false);
-        }
-        /// <summary>
-        /// 获得下载过的
-        /// </summary>
-        /// <returns></returns>
-        public ComicList GetCommonList()
-        {
-            ComicCommonComparer comparer = new ComicCommonComparer();
-            // Keeps only comics downloaded at least once. The constructor then sorts them by name.
-            return new ComicList(this.Where(o => o.DownloadTimes > 0).OrderByDescending(o =>o , comparer));
-        }
-        /// <summary>
-        /// 获得收藏的
-        /// </summary>
-        /// <returns></returns>
-        public ComicList GetMarkedList()
-        {
-            return new ComicList(this.Where(o => o.IsFavourite));
-        }
-        /// <summary>
-        /// 获得所有漫画名字
-        /// </summary>
-        /// <returns></returns>
-        public List<string> GetComicNameList()
-        {
-            return ComicList.GetComicNameList(this as List<Comic>);
-        }
-        public static List<string> GetComicNameList(List<Comic> comics)
-        {
-            List<string> result = new List<string>();
-            foreach (Comic comic in comics)
-                result.Add((string)comic.Name);
-
-            return result;
-        }
-
-
-        #region IObservable 成员
-
-        /// <summary>
-        /// 添加一个观察者
-        /// </summary>
-        /// <param name="observer"></param>
-        public void Attach(IObserver<IObservable> observer)
-        {
-            // An observer already attached is ignored, so each one gets a single Update per
-            // Notify.
-            if (!this.Observers.Contains(observer))
-                this.Observers.Add(observer);
-        }
-        /// <summary>
-        /// 取消一个观察者
-        /// </summary>
-        /// <param name="observer"></param>
-        public void Detach(IObserver<IObservable> observer)
-        {
-            if (this.Observers.Contains(observer))
-                this.Observers.Remove(observer);
-        }
-        /// <summary>
-        /// 通知所有观察者状态已改变
-        /// </summary>
-        public void Notify()
-        {
-            // Observers must not attach or detach from within Update, because changing the list
-            // during this foreach throws.
-            foreach (IObserver<IObservable> observer in Observers)
-                observer.Update(this);
-        }
-        #endregion
     }
-
 }

@@ -1,189 +1,172 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using Utilities;
 using System;
-using System.Linq;
 
 namespace ComicDown.Model
 {
-    public abstract class LogItem
+    /// <summary>
+    /// Buffers log entries in memory and uploads them in batches, encrypted, to Config.LogUrl.
+    /// </summary>
+    public static class Log
     {
-        public LogItem()
+        #region Log Variable
+
+        public static int SyncLogSaveAmount = Config.LogBufferAmount;
+        public const int LogSpeedLimit = 15 * 1024; // 15K/s
+
+        /// <summary>
+        /// One runner with a thread limit of one, used only for the background uploads.
+        /// </summary>
+        static ThreadPool ThreadPool = new ThreadPool(1, 1);
+        static Queue<LogItem> _logs = new Queue<LogItem>();
+        internal static List<Comic> LoggedComics = new List<Comic>();
+
+        #endregion
+
+        #region Add
+        #region Add Actions
+
+        public static void Add(string action)
         {
-            Date = DateTime.Now;
-            Version = Config.Version;
+            Add(new ActionLog(action));
         }
 
-
-        public abstract override string ToString();
-
-        public string UniqueKey
+        public static void Add(Episode episode)
         {
-            get
+            Add(new EpisodeLog(episode));
+        }
+
+        public static void Add(Image image)
+        {
+            Add(new ImageLog(image));
+        }
+
+        public static void Add(Exception e)
+        {
+            Add(new ErrorLog(e));
+        }
+
+        public static void Add(Comic c, LogType lt)
+        {
+            switch (lt)
             {
-                return Config.UniqueKey;
+                case LogType.Favourite:
+                    Add(new FavouriteLog(c));
+                    break;
+                case LogType.Inform:
+                    Add(new InformLog(c));
+                    break;
+                default:
+                    break;
+            }
+        }
+        #endregion
+
+        private static void Add(LogItem item)
+        {
+            // Entries come from the UI and from the download threads at once.
+            lock (_logs)
+                _logs.Enqueue(item);
+            SyncSave();
+        }
+
+        #endregion
+
+        #region Save
+
+        public static void SaveLocal(Exception e)
+        {
+            ErrorLog error = new ErrorLog(e);
+
+            string data = CryptHelper.Encode(error.ToString());
+
+            // The file name is the local time to the second, in the form yyyy_MM_dd_HH_mm_ss.log.
+            // Two calls within one second write the same file, and the later one replaces the
+            // earlier.
+            string path = Path.Combine(Environment.CurrentDirectory, DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss")) + ".log";
+
+            File.WriteAllText(path, data);
+        }
+
+        static void SyncSave()
+        {
+            // With the default buffer of 10, the tenth queued entry schedules an upload. Every
+            // further Add schedules another until the queue is drained.
+            if (_logs.Count >= SyncLogSaveAmount)
+            {
+                ThreadPool.Add(o=>{
+                    // Any exception from the upload ends here and is not reported.
+                    try
+                    {
+                        Save();
+                    }
+                    catch { }
+                });
             }
         }
 
-        public DateTime Date { get; set; }
-
-        public Version Version { get; set; }
-    }
-
-    public class ActionLog : LogItem
-    {
-        public ActionLog(string action)
+        public static void Save()
         {
-            this.Action = action;
-        }
+            if(_logs.Count <= 0)
+                return ;
 
-        public override string ToString()
-        {
-            return string.Format("{0}|||{1}|||{2}|||{3}", this.UniqueKey, this.Version, this.Date, Action);
-        }
+            List<string> ls = new List<string>();
 
-        public string Action { get; set; }
-    }
-
-    public class EpisodeLog : LogItem
-    {
-        public EpisodeLog(Episode episodde)
-        {
-            this.Episode = episodde;
-        }
-
-        public override string ToString()
-        {
-            string imageUrl = string.Empty;
-            string introduction = string.Empty;
-
-            if (!Log.LoggedComics.Contains(Episode.Comic))
+            string str;
+            lock (_logs)
             {
-                imageUrl = Episode.Comic.CoverImageUri.ToString();
-                introduction = Episode.Comic.Introduction;
+                while (_logs.Count > 0)
+                    ls.Add(_logs.Dequeue().ToString());
             }
+            // Entries are joined with "$$$" before encoding, so one post carries all drained
+            // entries separated by that marker.
+            str = string.Join("$$$", ls.ToArray());
+            if (string.IsNullOrEmpty(str))
+                return;
 
-            return string.Format("{0}|||{1}|||{2}|||{3}|||{4}|||{5}|||{6}|||{7}|||{8}|||{9}",
-                this.UniqueKey,
-                this.Version,
-                this.Date,
-                Episode.Comic.Name,
-                Episode.Comic.PageUrl.ToString(),
-                imageUrl,
-                introduction,
-                Episode.Name,
-                Episode.Index,
-                Episode.PageUrl.ToString());
+            str = CryptHelper.Encode(str);
+            SaveEncoded(str);
         }
 
-        public Episode Episode { get; set; }
-    }
-
-    public class ImageLog : LogItem
-    {
-        public ImageLog(Image image)
+        public static void SaveEncoded(string data)
         {
-            this.Image = image;
-        }
+            // The payload travels as the form field v. URL encoding keeps the body within ASCII
+            // for the GetBytes below.
+            string str = "v=" + UriHelper.Encode(data);
 
-        public override string ToString()
-        {
-            var episodeLog = new EpisodeLog(Image.Episode);
-
-            return string.Format("{0}|||{1}|||{2}", episodeLog.ToString(),
-                this.Image.Index, this.Image.Url);
-        }
-
-        public Image Image { get; set; }
-    }
-
-    public class ErrorLog : LogItem
-    {
-        public ErrorLog(Exception e)
-        {
-            this.Exception = e;
-        }
-
-        public override string ToString()
-        {
-            return string.Format("{0}|||{1}|||{2}|||{3}|||{4}|||{5}", 
-                this.UniqueKey,
-                this.Version,
-                this.Date,
-                Exception.Message,
-                Exception.Source,
-                Exception.StackTrace);
-        }
-
-        public Exception Exception { get; set; }
-    }
-
-    public class FavouriteLog : LogItem
-    {
-        public FavouriteLog(Comic c)
-        {
-            this.Comic = c;
-            this.IsFavourite = c.IsFavourite;
-        }
-
-        public override string ToString()
-        {
-            string imageUrl = string.Empty;
-            string introduction = string.Empty;
-
-            if (!Log.LoggedComics.Contains(Comic))
+            WebClient wc = new WebClient();
+            wc.Headers["Content-Type"] = "application/x-www-form-urlencoded";
+            using (Stream ms = wc.OpenWrite(Config.LogUrl, "post"))
             {
-                imageUrl = Comic.CoverImageUri.ToString();
-                introduction = Comic.Introduction;
+                // Throttled to LogSpeedLimit, which is 15 * 1024 = 15360 bytes per second.
+                // Disposing the stream completes the request.
+                ms.WriteInLimitSpeed(LogSpeedLimit, System.Text.Encoding.ASCII.GetBytes(str));
             }
-
-            string isFavourite = IsFavourite ? "on" : "off";
-
-            var actionLog =new ActionLog("set favourite " + isFavourite);
-
-            return string.Format("{0}|||{1}|||{2}|||{3}|||{4}", 
-                actionLog.ToString(),
-                Comic.Name, 
-                Comic.PageUrl.ToString(),
-                imageUrl,
-                introduction);
         }
 
-        public Comic Comic { get; set; }
-
-        public bool IsFavourite { get; set; }
-    }
-
-    public class InformLog : LogItem
-    {
-        public InformLog(Comic c)
+        public static void SaveAll()
         {
-            this.Comic = c;
-            this.IsInformed = c.IsInformed;
+            while (ThreadPool.RunningCount > 0 || ThreadPool.WaitingCount > 0)
+                System.Threading.Thread.Sleep(500);
+            Save();
         }
 
-        public override string ToString()
+        /// <summary>
+        /// Drains the queue and appends it to log.txt in the working directory instead of
+        /// uploading.
+        /// </summary>
+        static void Debug()
         {
-            string imageUrl = string.Empty;
-            string introduction = string.Empty;
-
-            if (!Log.LoggedComics.Contains(Comic))
+            using (FileStream fs = new FileStream("log.txt", FileMode.Append))
             {
-                imageUrl = Comic.CoverImageUri.ToString();
-                introduction = Comic.Introduction;
+                StreamWriter sw = new StreamWriter(fs);
+                while (_logs.Count > 0)
+                    sw.WriteLine(_logs.Dequeue().ToString());
+                sw.Close();
             }
-
-            string isInformed = IsInformed ? "on" : "off";
-
-            var actionLog = new ActionLog("set inform " + isInformed);
-
-            return string.Format("{0}|||{1}|||{2}|||{3}|||{4}",
-                actionLog.ToString(),
-                Comic.Name,
-                Comic.PageUrl.ToString(),
-                imageUrl,
-                introduction);
         }
-
-        public Comic Comic { get; set; }
-
-        public bool IsInformed { get; set; }
+        #endregion
     }
 }
