@@ -159,17 +159,15 @@ namespace ComicDown.Model
 
                 Thread thread_object = new Thread(thread_event);
                 thread_object.Key = thread_key;
-                Thread thread_copy = thread_object;
-                thread_copy.OnEnd += new ThreadEvent(() =>
+                thread_object.OnEnd += new ThreadEvent(() =>
                 {
-                    Thread del_object = thread_copy;
                     lock (_runningList)
-                        _runningList.Remove(del_object);
+                        _runningList.Remove(thread_object);
                     GetNewJobs();
                 });
 
                 lock (_runningList)
-                    _runningList.Add(thread_copy);
+                    _runningList.Add(thread_object);
             }
         }
 

@@ -16,75 +16,15 @@ namespace ComicDown.Model
             (new Thread(stuff)).Run();
         }
 
-        ThreadEvent _onStart;
         /// <summary>
         /// 外部附加事件
         /// </summary>
-        public event ThreadEvent OnStart
-        {
-            add
-            {
-                // Lock-free add. The combine is retried until no other thread changed _onStart
-                // between the read and the swap, so concurrent subscriptions are not lost.
-                ThreadEvent current = _onStart;
-                ThreadEvent expected;
-                do
-                {
-                    expected = current;
-                    ThreadEvent value2 = (ThreadEvent)Delegate.Combine(expected, value);
-                    current = Interlocked.CompareExchange<ThreadEvent>(ref _onStart, value2, expected);
-                }
-                while (current != expected);
-            }
-            remove
-            {
-                // Same compare-and-swap retry, for removal.
-                ThreadEvent current = _onStart;
-                ThreadEvent expected;
-                do
-                {
-                    expected = current;
-                    ThreadEvent value2 = (ThreadEvent)Delegate.Remove(expected, value);
-                    current = Interlocked.CompareExchange<ThreadEvent>(ref _onStart, value2, expected);
-                }
-                while (current != expected);
-            }
-        }
+        public event ThreadEvent OnStart;
 
-
-        ThreadEvent _onEnd;
         /// <summary>
         /// 外部附加事件
         /// </summary>
-        public event ThreadEvent OnEnd
-        {
-            add
-            {
-                // Same compare-and-swap loop as OnStart.
-                ThreadEvent current = _onEnd;
-                ThreadEvent expected;
-                do
-                {
-                    expected = current;
-                    ThreadEvent value2 = (ThreadEvent)Delegate.Combine(expected, value);
-                    current = Interlocked.CompareExchange<ThreadEvent>(ref _onEnd, value2, expected);
-                }
-                while (current != expected);
-            }
-            remove
-            {
-                // Same compare-and-swap loop as OnStart.
-                ThreadEvent current = _onEnd;
-                ThreadEvent expected;
-                do
-                {
-                    expected = current;
-                    ThreadEvent value2 = (ThreadEvent)Delegate.Remove(expected, value);
-                    current = Interlocked.CompareExchange<ThreadEvent>(ref _onEnd, value2, expected);
-                }
-                while (current != expected);
-            }
-        }
+        public event ThreadEvent OnEnd;
         /// <summary>
         /// 标识符
         /// </summary>
@@ -105,17 +45,17 @@ namespace ComicDown.Model
             // only if the work returns normally.
             _thread = new System.Threading.Thread(obj =>
             {
-                if (_onStart != null)
+                if (OnStart != null)
                 {
-                    _onStart();
+                    OnStart();
                 }
                 if (_stuff != null)
                 {
                     _stuff();
                 }
-                if (_onEnd != null)
+                if (OnEnd != null)
                 {
-                    _onEnd();
+                    OnEnd();
                 }
             });
             // A background thread does not keep the process alive once the foreground threads end.

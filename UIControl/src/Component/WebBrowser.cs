@@ -10,7 +10,6 @@ namespace UIControl.Component
 {
     public class WebBrowser : System.Windows.Forms.WebBrowser
     {
-        private Action<HtmlDocument> _documentCompleted;
         private Color _backColor = SystemColors.Control;
         public WebBrowser()
         {
@@ -63,9 +62,9 @@ namespace UIControl.Component
                     this.Document.OpenNew(true);
                     this.Document.Write(value);
                 }
-                if (_documentCompleted != null)
+                if (DocumentCompleted != null)
                 {
-                    this._documentCompleted(this.Document);
+                    this.DocumentCompleted(this.Document);
                 }
             }
         }
@@ -89,33 +88,7 @@ namespace UIControl.Component
         /// <summary>
         /// 异步加载时完成后执行的动作
         /// </summary>
-        public event Action<HtmlDocument> DocumentCompleted
-        {
-            add
-            {
-                Action<HtmlDocument> handler = _documentCompleted;
-                Action<HtmlDocument> assumed;
-                do
-                {
-                    assumed = handler;
-                    Action<HtmlDocument> updated = (Action<HtmlDocument>)Delegate.Combine(assumed, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref _documentCompleted, updated, assumed);
-                }
-                while (handler != assumed);
-            }
-            remove
-            {
-                Action<HtmlDocument> handler = _documentCompleted;
-                Action<HtmlDocument> assumed;
-                do
-                {
-                    assumed = handler;
-                    Action<HtmlDocument> updated = (Action<HtmlDocument>)Delegate.Remove(assumed, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref _documentCompleted, updated, assumed);
-                }
-                while (handler != assumed);
-            }
-        }
+        public event Action<HtmlDocument> DocumentCompleted;
 
         public void Navigate(string url,Encoding encoding)
         {
