@@ -165,25 +165,25 @@ namespace ComicDown.Model
         {
             var cp = page as ComicPage;
 
-            var ist = Fizzler.Systems.HtmlAgilityPack.HtmlNodeSelection.QuerySelector(page.HtmlDocument.DocumentNode, "div.sectioninfo");
-            if (ist != null)
+            var node = page.HtmlDocument.DocumentNode.QuerySelector("div.sectioninfo");
+            if (node != null)
             {
-                cp.Comic.Author = Fizzler.Systems.HtmlAgilityPack.HtmlNodeSelection.QuerySelector(ist, "p:nth-child(2) span a").InnerText;
-                cp.Comic.FinishStatus = Fizzler.Systems.HtmlAgilityPack.HtmlNodeSelection.QuerySelector(ist, "p:nth-child(3) span a").InnerText;
+                cp.Comic.Author = node.QuerySelector("p:nth-child(2) span a").InnerText;
+                cp.Comic.FinishStatus = node.QuerySelector("p:nth-child(3) span a").InnerText;
             }
 
-            ist = Fizzler.Systems.HtmlAgilityPack.HtmlNodeSelection.QuerySelector(page.HtmlDocument.DocumentNode, "div.sectionabout > p");
-            if (ist != null)
+            node = page.HtmlDocument.DocumentNode.QuerySelector("div.sectionabout > p");
+            if (node != null)
             {
-                string intro = ist.InnerText.Trim().Replace("<br>", "\r\n")
+                string intro = node.InnerText.Trim().Replace("<br>", "\r\n")
                     .Replace("&nbsp;", " ");
                 cp.Comic.Introduction = intro;
             }
 
-            ist = Fizzler.Systems.HtmlAgilityPack.HtmlNodeSelection.QuerySelector(page.HtmlDocument.DocumentNode, "div.recommendedpic img");
-            if (cp.Comic.CoverImageUri == null && ist != null)
+            node = page.HtmlDocument.DocumentNode.QuerySelector("div.recommendedpic img");
+            if (cp.Comic.CoverImageUri == null && node != null)
             {
-                var url = ist.Attributes["src"].Value;
+                var url = node.Attributes["src"].Value;
                 cp.Comic.CoverImageUri = new Uri(url);
             }
 
@@ -228,7 +228,7 @@ namespace ComicDown.Model
             if (img != null)
             {
                 var url = img.Attributes["src"].Value;
-                url = url = UriHelper.Combine(page.Url.AbsoluteUri, url);
+                url = UriHelper.Combine(page.Url.AbsoluteUri, url);
                 (page as ImagePage).Image.Url = new Uri(url);
             }
 

@@ -144,7 +144,7 @@ namespace ComicDown.Model
         {
             // The name becomes part of folder and cover file names, so it goes through
             // ClearFileName first.
-            Name = (NameValue)Utilities.FileHelper.ClearFileName(name);
+            Name = Utilities.FileHelper.ClearFileName(name);
             Name.PinYinName = pinyin;
             PageUrl = url;
             Site = site;
@@ -160,7 +160,7 @@ namespace ComicDown.Model
             }
             else
             {
-                return Path.Combine(Config.BasePath, (string)Name);
+                return Path.Combine(Config.BasePath, Name);
             }
         }
 

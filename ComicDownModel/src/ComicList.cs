@@ -136,7 +136,7 @@ namespace ComicDown.Model
         {
             List<string> result = new List<string>();
             foreach (Comic comic in comics)
-                result.Add((string)comic.Name);
+                result.Add(comic.Name);
 
             return result;
         }

@@ -181,7 +181,7 @@ namespace ComicDown.Model
                 Uri episodePageUrl = new Uri(episodeHref);
 
                 // 扫描章节名称
-                string episodeName = episodeTitle.Replace((string)(page as ComicPage).Comic.Name, "").Trim();
+                string episodeName = episodeTitle.Replace((page as ComicPage).Comic.Name, "").Trim();
 
                 episodeName = FileHelper.ClearFileName(episodeName);
 

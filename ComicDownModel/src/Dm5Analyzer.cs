@@ -140,10 +140,10 @@ namespace ComicDown.Model
         {
             var cp = page as ComicPage;
 
-            var ist = Fizzler.Systems.HtmlAgilityPack.HtmlNodeSelection.QuerySelector(page.HtmlDocument.DocumentNode, "div.innr92");
-            if (ist != null)
+            var node = page.HtmlDocument.DocumentNode.QuerySelector("div.innr92");
+            if (node != null)
             {
-                var st = ist.InnerText;
+                var st = node.InnerText;
                 int nNeed = 1;
                 if (st.Contains("别名"))
                     nNeed = 1;
@@ -165,20 +165,20 @@ namespace ComicDown.Model
                 cp.Comic.FinishStatus = sts[0].Trim();
             }
 
-            ist = Fizzler.Systems.HtmlAgilityPack.HtmlNodeSelection.QuerySelector(page.HtmlDocument.DocumentNode, "div.mhjj");
-            if (ist != null)
+            node = page.HtmlDocument.DocumentNode.QuerySelector("div.mhjj");
+            if (node != null)
             {
-                string intro = ist.InnerText.Replace(cp.Comic.Name, "").Replace("漫画简介", "")
+                string intro = node.InnerText.Replace(cp.Comic.Name, "").Replace("漫画简介", "")
                     .Replace("<br>", "\r\n")
                     .Replace("&nbsp;", " ")
                     .Trim();
                 cp.Comic.Introduction = intro;
             }
 
-            ist = Fizzler.Systems.HtmlAgilityPack.HtmlNodeSelection.QuerySelector(page.HtmlDocument.DocumentNode, "div.innr91 img");
-            if (cp.Comic.CoverImageUri == null && ist != null)
+            node = page.HtmlDocument.DocumentNode.QuerySelector("div.innr91 img");
+            if (cp.Comic.CoverImageUri == null && node != null)
             {
-                string url = ist.Attributes["src"].Value;
+                string url = node.Attributes["src"].Value;
                 cp.Comic.CoverImageUri = new Uri(url);
             }
 

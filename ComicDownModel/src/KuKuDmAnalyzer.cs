@@ -28,14 +28,14 @@ namespace ComicDown.Model
             String url;
             Uri uri;
 
-            IEnumerable<HtmlNode> nodeList = HtmlNodeSelection.QuerySelectorAll(page.HtmlDocument.DocumentNode, "a[href^='/comictype/']");
+            IEnumerable<HtmlNode> nodeList = page.HtmlDocument.DocumentNode.QuerySelectorAll("a[href^='/comictype/']");
             foreach (HtmlNode node in nodeList)
             {
                 if (String.IsNullOrEmpty(node.InnerText))
                 {
                     continue;
                 }
-                if (node.InnerText[0] >= 65 && node.InnerText[0] <= 90)
+                if (node.InnerText[0] >= 'A' && node.InnerText[0] <= 'Z')
                 {
                     url = node.Attributes["href"].Value;
                     url = UriHelper.Clear(url);
@@ -63,7 +63,7 @@ namespace ComicDown.Model
         /// </summary>
         public PageAlphaBet GetAlphaBetNextPage(Page page)
         {
-            IEnumerable<HtmlNode> nodeList = HtmlNodeSelection.QuerySelectorAll(page.HtmlDocument.DocumentNode, "a[href^='/comictype/']");
+            IEnumerable<HtmlNode> nodeList = page.HtmlDocument.DocumentNode.QuerySelectorAll("a[href^='/comictype/']");
             String text;
             foreach (HtmlNode node in nodeList)
             {
@@ -89,7 +89,7 @@ namespace ComicDown.Model
 
         public List<Comic> GetComics(Page page)
         {
-            IEnumerable<HtmlNode> nodeList = HtmlNodeSelection.QuerySelectorAll(page.HtmlDocument.DocumentNode, "a[href^='/comiclist/']");
+            IEnumerable<HtmlNode> nodeList = page.HtmlDocument.DocumentNode.QuerySelectorAll("a[href^='/comiclist/']");
             List<Comic> list = new List<Comic>();
 
             foreach (HtmlNode node in nodeList)
@@ -132,7 +132,7 @@ namespace ComicDown.Model
 
         public List<Episode> GetEpisodes(Page page)
         {
-            IEnumerable<HtmlNode> nodeList = HtmlNodeSelection.QuerySelectorAll(page.HtmlDocument.DocumentNode, "dl#comiclistn > dd > a:first-child");
+            IEnumerable<HtmlNode> nodeList = page.HtmlDocument.DocumentNode.QuerySelectorAll("dl#comiclistn > dd > a:first-child");
             List<Episode> list = new List<Episode>();
 
             int max = -1;
@@ -146,7 +146,7 @@ namespace ComicDown.Model
                 name = FileHelper.ClearFileName(name);
                 // The comic's name is cut out of the episode text so only the episode part stays.
                 // Cleaning runs again on the shortened text.
-                name = name.Replace((String)(page as ComicPage).Comic.Name, "").Trim();
+                name = name.Replace((page as ComicPage).Comic.Name, "").Trim();
                 name = FileHelper.ClearFileName(name);
 
                 Episode episode = new Episode((page as ComicPage).Comic, uri, name);
@@ -183,7 +183,7 @@ namespace ComicDown.Model
             // Walks the siblings after the info block's grandparent to the first element row
             // containing 漫画作者. Its first cell holds author and status separated by " | ", each
             // after a five-character label.
-            HtmlNode authorNode = HtmlNodeSelection.QuerySelector(page.HtmlDocument.DocumentNode, "div#ComicInfo").ParentNode.ParentNode.NextSibling;
+            HtmlNode authorNode = page.HtmlDocument.DocumentNode.QuerySelector("div#ComicInfo").ParentNode.ParentNode.NextSibling;
             while (authorNode != null && (authorNode.NodeType != HtmlNodeType.Element || !authorNode.InnerText.Contains("漫画作者")))
             {
                 authorNode = authorNode.NextSibling;
@@ -191,7 +191,7 @@ namespace ComicDown.Model
 
             if (authorNode != null)
             {
-                authorNode = HtmlNodeSelection.QuerySelector(authorNode, "td");
+                authorNode = authorNode.QuerySelector("td");
                 String authorAndStatus = authorNode.InnerText;
                 String[] arry = authorAndStatus.Split(new string[] { " | " }, StringSplitOptions.RemoveEmptyEntries);
 
@@ -199,14 +199,14 @@ namespace ComicDown.Model
                 cPage.Comic.FinishStatus = arry[1].Trim().Substring(5);
             }
 
-            authorNode = HtmlNodeSelection.QuerySelector(page.HtmlDocument.DocumentNode, "div#ComicInfo");
+            authorNode = page.HtmlDocument.DocumentNode.QuerySelector("div#ComicInfo");
             if (authorNode != null)
             {
                 String introduction = authorNode.InnerText.Replace("<br>", "\r\n").Replace("&nbsp;", " ");
                 cPage.Comic.Introduction = introduction;
             }
 
-            authorNode = HtmlNodeSelection.QuerySelector(page.HtmlDocument.DocumentNode, "img[src^='/xpic/']");
+            authorNode = page.HtmlDocument.DocumentNode.QuerySelector("img[src^='/xpic/']");
             if (cPage.Comic.CoverImageUri == null && authorNode != null)
             {
                 String url = authorNode.Attributes["src"].Value;
@@ -272,7 +272,7 @@ namespace ComicDown.Model
 
                 // On a miss, every /js2/ script is downloaded and each {key='value';} pair is stored,
                 // overwriting any older value for the same key.
-                IEnumerable<HtmlNode> nodeList = HtmlNodeSelection.QuerySelectorAll(page.HtmlDocument.DocumentNode, "script[src^='/js2/']");
+                IEnumerable<HtmlNode> nodeList = page.HtmlDocument.DocumentNode.QuerySelectorAll("script[src^='/js2/']");
                 foreach (HtmlNode node in nodeList)
                 {
                     String url = UriHelper.Combine(page.Url.AbsoluteUri, node.Attributes["src"].Value);

@@ -261,7 +261,7 @@ namespace ComicDown.Model
                 string src = node.Attributes["src"].Value;
                 // A relative src is resolved against the page URL. If no matching img exists, the
                 // Image is returned unchanged.
-                src = src = UriHelper.Combine(page.Url.AbsoluteUri, src);
+                src = UriHelper.Combine(page.Url.AbsoluteUri, src);
 
                 (page as ImagePage).Image.Url = new Uri(src);
             }

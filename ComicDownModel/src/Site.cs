@@ -43,7 +43,7 @@ namespace ComicDown.Model
             {
                 foreach (Comic comic in comics)
                 {
-                    if (Comics.Find(o => o.Name.Name.Equals(comic.Name.Name) && ((object)o.PageUrl).Equals(comic.PageUrl)) == null)
+                    if (Comics.Find(o => o.Name.Name.Equals(comic.Name.Name) && o.PageUrl.Equals(comic.PageUrl)) == null)
                     {
                         Comics.Add(comic);
                     }
@@ -84,7 +84,7 @@ namespace ComicDown.Model
             List<String> list = new List<String>();
             foreach (Comic comic in comics)
             {
-                list.Add((String)comic.Name);
+                list.Add(comic.Name);
             }
             return list;
         }

@@ -286,7 +286,7 @@ namespace ComicDown.Model
 
                 string imgUri = imgNode.Attributes["src"].Value;
 
-                imgUri = imgUri = UriHelper.Combine(page.Url.AbsoluteUri, imgUri);
+                imgUri = UriHelper.Combine(page.Url.AbsoluteUri, imgUri);
 
                 (page as ImagePage).Image.Url = new Uri(imgUri);
             }

@@ -25,14 +25,14 @@ namespace ComicDown.Model
             List<PageAlphaBet> list = new List<PageAlphaBet>();
             String url;
             Uri uri;
-            IEnumerable<HtmlNode> nodeList = HtmlNodeSelection.QuerySelectorAll(page.HtmlDocument.DocumentNode, "div.letter > a");
+            IEnumerable<HtmlNode> nodeList = page.HtmlDocument.DocumentNode.QuerySelectorAll("div.letter > a");
             foreach (HtmlNode node in nodeList)
             {
                 if (String.IsNullOrEmpty(node.InnerText))
                 {
                     continue;
                 }
-                if ((node.InnerText[0] >= 65 && node.InnerText[0] <= 90) || node.InnerText.Contains("数字"))
+                if ((node.InnerText[0] >= 'A' && node.InnerText[0] <= 'Z') || node.InnerText.Contains("数字"))
                 {
                     url = node.Attributes["href"].Value;
                     url = UriHelper.Clear(url);
@@ -62,7 +62,7 @@ namespace ComicDown.Model
         /// </summary>
         public PageAlphaBet GetAlphaBetNextPage(Page page)
         {
-            HtmlNode node = HtmlNodeSelection.QuerySelector(page.HtmlDocument.DocumentNode, "div.pages > span.current + a");
+            HtmlNode node = page.HtmlDocument.DocumentNode.QuerySelector("div.pages > span.current + a");
             if (node == null || node.InnerText.Contains("末页"))
             {
                 return null;
@@ -88,7 +88,7 @@ namespace ComicDown.Model
         /// </summary>
         public List<Comic> GetComics(Page page)
         {
-            IEnumerable<HtmlNode> list = HtmlNodeSelection.QuerySelectorAll(page.HtmlDocument.DocumentNode, "div.item dl dt a.comicname");
+            IEnumerable<HtmlNode> list = page.HtmlDocument.DocumentNode.QuerySelectorAll("div.item dl dt a.comicname");
             List<Comic> comics = new List<Comic>();
 
             foreach (HtmlNode node in list)
@@ -126,13 +126,13 @@ namespace ComicDown.Model
         /// </summary>
         public List<Episode> GetEpisodes(Page page)
         {
-            IEnumerable<HtmlNode> nodeList = HtmlNodeSelection.QuerySelectorAll(page.HtmlDocument.DocumentNode, "#volumes ul li");
+            IEnumerable<HtmlNode> nodeList = page.HtmlDocument.DocumentNode.QuerySelectorAll("#volumes ul li");
             List<Episode> list = new List<Episode>();
             int max = -1;
 
             foreach (HtmlNode node in nodeList)
             {
-                HtmlNode aNode = HtmlNodeSelection.QuerySelector(node, "a");
+                HtmlNode aNode = node.QuerySelector("a");
                 if (aNode == null)
                 {
                     continue;
@@ -182,14 +182,14 @@ namespace ComicDown.Model
         {
             ComicPage cPage = page as ComicPage;
 
-            HtmlNode authorNode = HtmlNodeSelection.QuerySelector(page.HtmlDocument.DocumentNode, "div#main > div#comic > div.cover > dl > dd:first-child a");
+            HtmlNode authorNode = page.HtmlDocument.DocumentNode.QuerySelector("div#main > div#comic > div.cover > dl > dd:first-child a");
             if (authorNode != null)
             {
                 cPage.Comic.Author = authorNode.InnerText;
             }
 
 
-            authorNode = HtmlNodeSelection.QuerySelector(page.HtmlDocument.DocumentNode, "div#main > div#comic > div.cover > dl > dd:nth-child(5)");
+            authorNode = page.HtmlDocument.DocumentNode.QuerySelector("div#main > div#comic > div.cover > dl > dd:nth-child(5)");
             if (authorNode != null)
             {
                 // Drops the first five characters, the label in front of the status; text shorter
@@ -198,7 +198,7 @@ namespace ComicDown.Model
             }
 
 
-            authorNode = HtmlNodeSelection.QuerySelector(page.HtmlDocument.DocumentNode, "div#main > div#comic > div.cover > dl > dd > div.summary");
+            authorNode = page.HtmlDocument.DocumentNode.QuerySelector("div#main > div#comic > div.cover > dl > dd > div.summary");
             if (authorNode != null)
             {
                 String introduction = authorNode.InnerText.Replace("<br>", "\r\n").Replace("&nbsp;", " ");
@@ -206,7 +206,7 @@ namespace ComicDown.Model
             }
 
 
-            authorNode = HtmlNodeSelection.QuerySelector(page.HtmlDocument.DocumentNode, "div#main > div#comic > div.cover img");
+            authorNode = page.HtmlDocument.DocumentNode.QuerySelector("div#main > div#comic > div.cover img");
             // A cover address that is already set is left unchanged.
             if (cPage.Comic.CoverImageUri == null && authorNode != null)
             {
@@ -228,7 +228,7 @@ namespace ComicDown.Model
             EpisodePage ePage = page as EpisodePage;
 
             List<Image> list = new List<Image>();
-            IEnumerable<HtmlNode> nodeList = HtmlNodeSelection.QuerySelectorAll(page.HtmlDocument.DocumentNode, "script");
+            IEnumerable<HtmlNode> nodeList = page.HtmlDocument.DocumentNode.QuerySelectorAll("script");
             Regex regex = new Regex("var pageCount = ([0-9]{1,3})", RegexOptions.IgnoreCase);
             int pageCount = 1;
             foreach (HtmlNode node in nodeList)
@@ -278,8 +278,7 @@ namespace ComicDown.Model
         /// </summary>
         private Uri AnalyImageUri(Page page)
         {
-            IEnumerable<HtmlNode> nodeList = HtmlNodeSelection.QuerySelectorAll(page.HtmlDocument.DocumentNode,
-                "script");
+            IEnumerable<HtmlNode> nodeList = page.HtmlDocument.DocumentNode.QuerySelectorAll("script");
             var patternCurrentImg = new Regex("\\?p=([0-9]{1,3})", RegexOptions.IgnoreCase);
             var patternl = new Regex("var l='(.*?)'", RegexOptions.IgnoreCase);
             var patterncd = new Regex("var cd='(.*?)'", RegexOptions.IgnoreCase);
