@@ -49,7 +49,7 @@ namespace ComicDown.Tests
 
             Episode episode = comic.Episodes[0];
             int ended = 0;
-            episode.SetEvents2(null, null, null, image => Interlocked.Increment(ref ended));
+            episode.SetAnalyseAndSaveEvents(null, null, null, image => Interlocked.Increment(ref ended));
             episode.Save();
             StandIn.WaitFor(() => episode.Images.Count == 3 && ended == 3);
 

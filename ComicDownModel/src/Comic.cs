@@ -351,11 +351,11 @@ namespace ComicDown.Model
         public bool IsInformed { get; set; }
         private Informer _informer { get; set; }
         public Episode NewestEpisode { get; set; }
-        public void StartInform(int second, Something thing, bool isDownload)
+        public void StartInform(int second, InformEvent inform, bool isDownload)
         {
             // Any running informer is stopped first, so a comic has at most one.
             StopInform();
-            _informer = new Informer(this, second, thing, isDownload);
+            _informer = new Informer(this, second, inform, isDownload);
         }
 
         public void StopInform()

@@ -34,14 +34,14 @@ namespace ComicDown.Model {
         /// <summary>
         /// 下载数据
         /// </summary>
-        public virtual void GetData(GetDataDelegate DoSomething) {
+        public virtual void GetData(GetDataDelegate callback) {
             // BeforeFillData always runs on the caller's thread. Filled data runs the callbacks at
             // once; otherwise they run later on the pool.
             BeforeFillData();
             if (IsFilled) {
                 AfterFillData();
-                if(DoSomething != null)
-                    DoSomething(this);
+                if(callback != null)
+                    callback(this);
                 AfterGetData();
             } else {
                 // Queued under ThreadKey. If FillData throws, AfterFillData, the callback and
@@ -49,8 +49,8 @@ namespace ComicDown.Model {
                 ThreadPool.Add(ThreadKey, (object o) => {
                     FillData();
                     AfterFillData();
-                    if (DoSomething != null)
-                        DoSomething(this);
+                    if (callback != null)
+                        callback(this);
                     AfterGetData();
                 });
             }

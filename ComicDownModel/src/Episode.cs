@@ -209,11 +209,11 @@ namespace ComicDown.Model {
         /// <summary>
         /// Same remove-then-add pattern as SetEvents, so repeated calls do not double-subscribe.
         /// </summary>
-        public void SetEvents2(
+        public void SetAnalyseAndSaveEvents(
             EpisodeEvent onEpisodeAnalyseStart,
             EpisodeEvent onEpisodeAnalyseEnd,
             ImageEvent onImageSaveStart,
-            ImageEvent onImageSaveEndt) {
+            ImageEvent onImageSaveEnd) {
             ////解除先前绑定的方法
             OnEpisodeAnalyseStart -= onEpisodeAnalyseStart;
             //绑定新方法
@@ -225,8 +225,8 @@ namespace ComicDown.Model {
             OnImageSaveStart -= onImageSaveStart;
             OnImageSaveStart += onImageSaveStart;
 
-            OnImageSaveEnd -= onImageSaveEndt;
-            OnImageSaveEnd += onImageSaveEndt;
+            OnImageSaveEnd -= onImageSaveEnd;
+            OnImageSaveEnd += onImageSaveEnd;
         }
         #endregion
         #region Data

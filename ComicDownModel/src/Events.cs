@@ -15,7 +15,7 @@ namespace ComicDown.Model
     /// <summary>
     /// Its bool tells the handler whether the check also downloads.
     /// </summary>
-    public delegate void Something(bool IsDownload);
+    public delegate void InformEvent(bool IsDownload);
     /// <summary>
     /// Receives the running version and the newer one found.
     /// </summary>

@@ -9,7 +9,7 @@ namespace ComicDown.Model
     public class Informer
     {
         Comic _comic;
-        Something _doSomething;
+        InformEvent _inform;
         Timer _timer;
 
         #region Constructor
@@ -19,16 +19,16 @@ namespace ComicDown.Model
         /// </summary>
         /// <param name="comic">需要检查是否更新的漫画对象</param>
         /// <param name="second">检查间隔</param>
-        /// <param name="thing">有更新时的提示</param>
+        /// <param name="inform">有更新时的提示</param>
         /// <param name="isDownload">是否需要下载</param>
-        public Informer(Comic comic, int second, Something thing, bool isDownload)
+        public Informer(Comic comic, int second, InformEvent inform, bool isDownload)
         {
             _comic = comic;
             // second is in seconds, so 600 gives a 600000 ms interval. Elapsed runs on a pool
             // thread, so a check that outlasts the interval can overlap the next.
             _timer = new Timer(second * 1000);
             _timer.AutoReset = true;
-            _doSomething = thing;
+            _inform = inform;
             _timer.Elapsed += (o, e) =>
             {
                 CheckComicNewEpisode(isDownload);
@@ -47,7 +47,7 @@ namespace ComicDown.Model
             // Refresh.
             int index = _comic.NewestEpisode.Index;
             _comic.Refresh();
-            if (index != _comic.NewestEpisode.Index && _doSomething != null) _doSomething(isDownload);
+            if (index != _comic.NewestEpisode.Index && _inform != null) _inform(isDownload);
         }
         #endregion
 

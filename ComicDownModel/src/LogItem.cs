@@ -44,9 +44,9 @@ namespace ComicDown.Model
 
     public class EpisodeLog : LogItem
     {
-        public EpisodeLog(Episode episodde)
+        public EpisodeLog(Episode episode)
         {
-            this.Episode = episodde;
+            this.Episode = episode;
         }
 
         public override string ToString()

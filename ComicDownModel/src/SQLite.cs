@@ -168,16 +168,16 @@ namespace ComicDown.Model
                         // RemoveEmptyEntries drops empty fields, so an empty field moves every
                         // later field down one index. For example, "a|||b|||c|||d|||e" gives 5
                         // fields. Lines with fewer than 5 fields are skipped.
-                        string[] fileds = line.Split(new string[]{"|||"}, StringSplitOptions.RemoveEmptyEntries);
+                        string[] fields = line.Split(new string[]{"|||"}, StringSplitOptions.RemoveEmptyEntries);
                         // 一行记录为一个数据实例，用"|||"分割，如果数据格式正确，那么分割出来的字段至少5条，一般情况下7条。
                         // 0: site.Name，1:site.URL，2:name，3:pinyinName，4:pageUrl，5:lastDownloadUrl，6:downwonloadDate，允许空(新增))
-                        if (fileds.Length >= 5) {
+                        if (fields.Length >= 5) {
                             // A malformed URL in field 1 or 4 makes new Uri throw, which aborts
                             // the whole read.
-                            Site site = SystemData.GetSite(new Uri(fileds[1]));
+                            Site site = SystemData.GetSite(new Uri(fields[1]));
                             // Fields 5 and 6 are not read here. Each entry starts with whatever
                             // history values Comic sets by default.
-                            _comics.Add(new Comic(fileds[2], fileds[3], new Uri(fileds[4]), site));
+                            _comics.Add(new Comic(fields[2], fields[3], new Uri(fields[4]), site));
                         }
                         
                     }
@@ -569,10 +569,10 @@ namespace ComicDown.Model
             {
                 var sql = string.Format("select count(*) from Comics");
                 command.CommandText = sql;
-                using (IDataReader query1 = command.ExecuteReader())
-                while (query1.Read()) {
+                using (IDataReader reader = command.ExecuteReader())
+                while (reader.Read()) {
                     // 读出数据
-                    return query1.GetInt32(0);
+                    return reader.GetInt32(0);
                 }
             }
 

@@ -178,14 +178,14 @@ namespace UIControl {
 				if (c.IsInformed) {
 					SystemData.InformedComics.Add(c);
 					var comic = c;
-					var showPop = new Something(delegate(bool newest) {
+					var showPop = new InformEvent(delegate(bool newest) {
 						// The popup is created through Invoke so it is owned by the UI thread,
 						// whatever thread calls showPop.
 						this.Invoke(new ThreadDelegate(() => {
 							new NewestEpisodePopForm(comic.NewestEpisode, newest).Show();
 						}));
 					});
-					var stopInform = new Something(delegate(bool newest) {
+					var stopInform = new InformEvent(delegate(bool newest) {
 						this.comicViewControl.UnSelectpbInform();
 					});
 					new InformForm(comic, showPop, stopInform).ShowDialog(this);
@@ -229,7 +229,7 @@ namespace UIControl {
 				this.comicViewControl.Bind();
 			}));
 			foreach (Episode e in aySelectedEpisodes) {
-				e.SetEvents2(new EpisodeEvent(EpisodeAnalyseStart), new EpisodeEvent(EpisodeAnalyseEnd), new ImageEvent(ImageSaveStart), new ImageEvent(ImageSaveEnd));
+				e.SetAnalyseAndSaveEvents(new EpisodeEvent(EpisodeAnalyseStart), new EpisodeEvent(EpisodeAnalyseEnd), new ImageEvent(ImageSaveStart), new ImageEvent(ImageSaveEnd));
 				e.Save();
 			}
 		}

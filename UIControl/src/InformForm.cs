@@ -11,12 +11,12 @@ namespace UIControl
     public class InformForm : Form
     {
         private readonly Comic _comic;
-        private readonly Something _showPop;
-        private readonly Something _stopInform;
+        private readonly InformEvent _showPop;
+        private readonly InformEvent _stopInform;
         private readonly NumericUpDown nudMinutes = new NumericUpDown { Minimum = 1, Maximum = 1440, Value = 10 };
         private readonly CheckBox cbDownload = new CheckBox { Text = "有更新时自动下载", AutoSize = true };
 
-        public InformForm(Comic comic, Something showPop, Something stopInform)
+        public InformForm(Comic comic, InformEvent showPop, InformEvent stopInform)
         {
             _comic = comic;
             _showPop = showPop;

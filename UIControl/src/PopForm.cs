@@ -44,8 +44,7 @@ namespace UIControl
         {
             base.OnLoad(e);
             id = 0;
-            bool IDuserd = false;
-            IDuserd = false;
+            bool idUsed = false;
             int i = 0;
             //二重循环检查是否被占用
             do
@@ -58,15 +57,15 @@ namespace UIControl
                     {
                         //若被占用跳出上一循环
                         id = id + 1;
-                        IDuserd = true;
+                        idUsed = true;
                         break;
                     }
                     else
                     {
-                        IDuserd = false;
+                        idUsed = false;
                     }
                 }
-            } while (IDuserd);
+            } while (idUsed);
             //若未占用则添加
             usedid.Add(id);
             //获得当前Screen的工作区域大小，（去掉系统栏之类的剩下区域）

@@ -243,8 +243,7 @@ namespace UIControl.Controls
             // Places the tooltip just below the icon by adding the button panel's offset to the
             // icon's position. For example, panel (133,12) plus icon (0,0) plus height 20 gives
             // (133,32).
-            Point p = pInfoButton.Location;
-            Point point = new Point(p.X, pInfoButton.Location.Y);
+            Point point = pInfoButton.Location;
             point.X += pbInfo.Location.X;
             point.Y += pbInfo.Location.Y + pbInfo.Height;
             ToolTipIntro(intro, this, point);
@@ -257,8 +256,7 @@ namespace UIControl.Controls
 
         private void pbStar_MouseEnter(object sender, EventArgs e)
         {
-            Point p = pInfoButton.Location;
-            Point point = new Point(p.X, pInfoButton.Location.Y);
+            Point point = pInfoButton.Location;
             point.X += pbStar.Location.X;
             point.Y += pbStar.Location.Y + pbStar.Height;
             if (_comic != null)
@@ -410,8 +408,7 @@ namespace UIControl.Controls
         }
         private void pbInform_MouseEnter(object sender, EventArgs e)
         {
-            Point p = pInfoButton.Location;
-            Point point = new Point(p.X, pInfoButton.Location.Y);
+            Point point = pInfoButton.Location;
             point.X += pbInform.Location.X;
             point.Y += pbInform.Location.Y + pbInform.Height;
             if (_comic != null)
