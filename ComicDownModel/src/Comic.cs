@@ -49,8 +49,7 @@ namespace ComicDown.Model
         {
             get
             {
-                string basePath = Config.CoverBasePath;
-                return basePath;
+                return Config.CoverBasePath;
             }
         }
         /// <summary>
@@ -123,8 +122,7 @@ namespace ComicDown.Model
             get
             {
                 string path = this.GetPath();
-                bool ret = Directory.Exists(path);
-                return ret;
+                return Directory.Exists(path);
             }
         }
 

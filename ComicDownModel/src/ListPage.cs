@@ -38,9 +38,8 @@ namespace ComicDown.Model
                     return;
                 }
 
-                string data = content; 
                 List<Comic> newComic = new List<Comic>();
-                using (StringReader sr = new StringReader(data))
+                using (StringReader sr = new StringReader(content))
                 {
                     while (sr.Peek() > -1)
                     {

@@ -69,14 +69,13 @@ namespace UIControl
             //若未占用则添加
             usedid.Add(id);
             //获得当前Screen的工作区域大小，（去掉系统栏之类的剩下区域）
-            int column = 0;
             System.Drawing.Rectangle rectV = Screen.PrimaryScreen.WorkingArea;
             // This is the number of pop-ups that fit in one column. With a 1040 working height and
             // 150 per slot that is 6, so id 7 sits in the second column from the right, second
             // slot from the bottom.
-            column = Convert.ToInt32(rectV.Height / (this.Size.Height + 5));
+            int column = rectV.Height / (this.Size.Height + 5);
             //根据占用ID计算出所占栏列，根据ID计算出该在当前列的位置
-            p.X = Screen.PrimaryScreen.WorkingArea.Width - (Size.Width + 10) * (Convert.ToInt32(id / column) + 1);
+            p.X = Screen.PrimaryScreen.WorkingArea.Width - (Size.Width + 10) * (id / column + 1);
             p.Y = Screen.PrimaryScreen.WorkingArea.Height - (Size.Height + 5) * ((id % column) + 1);
             Location = p;
             rect.Size = this.Size;
