@@ -91,8 +91,7 @@ namespace UIControl {
 			new ComicDown.Model.Thread(delegate() {
 				SystemData.InitComicList();
 				comicListControl.InitAllComics(SystemData.ComicList);
-			}) {
-			}.Run();
+			}).Run();
 		}
 
 		public void BindComicListControlEvents() {
