@@ -39,8 +39,6 @@ namespace ComicDown.Model
                 + ";Pooling=true;";                       // 连接池
             Connection.Open();
         }
-        
-        ~SQLite() { Dispose(); }
 
         private SQLiteConnection Connection;
         #endregion
